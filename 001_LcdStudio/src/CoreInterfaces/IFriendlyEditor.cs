@@ -1,0 +1,7 @@
+namespace CoreInterfaces
+{
+	public interface IFriendlyEditor
+	{
+		void UpdateData(object o);
+	}
+}

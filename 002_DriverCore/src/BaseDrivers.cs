@@ -1,0 +1,16 @@
+using DriverCore.GX;
+
+namespace DriverCore
+{
+    static class BaseDrivers
+    {
+        public static void Initalize ()
+        {
+            // Each driver registers itself with the driver manager; this must run before
+            // DriverManager.LoadDriverStates.
+            VirtualDisplay.RegisterDriver();
+            GX_Manager.RegisterDriver();
+            GLC.RegisterDriver();
+        }
+    }
+}

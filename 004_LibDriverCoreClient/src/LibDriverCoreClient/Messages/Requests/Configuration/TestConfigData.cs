@@ -1,0 +1,58 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using LibGX2;
+
+namespace LibDriverCoreClient.Messages.Requests.Configuration
+{
+        class TestConfigData : GXPacket
+        {
+            private UInt16 _DriverID;
+            private string _Settings;
+
+            public UInt16 DriverID
+            {
+                get { return _DriverID; }
+                set { _DriverID = value; }
+
+            }
+           public string Settings
+            {
+                get { return _Settings; }
+                set { _Settings = value; }
+            }
+
+            public TestConfigData()
+            {
+                _DriverID = 0xFFFF;
+                _Settings = String.Empty ;
+            }
+            public TestConfigData(UInt16 driverID)
+            {
+                _DriverID = driverID;
+            }
+            public TestConfigData(UInt16 driverID, string settings)
+            {
+                _DriverID = driverID;
+                _Settings = settings;
+            }
+            /// <summary>
+            /// Same layout as SetConfigData: id, length, settings from offset 4, and two trailing
+            /// zero bytes. Unlike SetConfigData, DataLength is not set here.
+            /// </summary>
+            public override void PrepareData()
+            {
+                // The driverID-only constructor leaves _Settings null, unlike the default
+                // constructor, which uses an empty string.
+                Byte[] settings = System.Text.Encoding.UTF8.GetBytes(_Settings);
+                Byte[] payload = new Byte[6 + settings.Length];
+                DriverCore.Tools.Int16toArray(_DriverID, payload, 0);
+                DriverCore.Tools.Int16toArray(settings.Length, payload, 2);
+                settings.CopyTo(payload, 4);
+                this.EndPoint = DriverCore.MessageIDs.EndPoints.Configuration;
+                this.Command = DriverCore.MessageIDs.Configuration.Requests.DriverTestSettings;
+                this.Data = payload;
+                
+            }
+        }
+}

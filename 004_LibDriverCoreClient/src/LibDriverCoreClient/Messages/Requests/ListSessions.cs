@@ -1,0 +1,46 @@
+using System;
+using LibGX2;
+using DriverCore;
+
+namespace LibDriverCoreClient.Messages.Requests
+{
+    class ListSessions : GXPacket
+    {
+        UInt16 _deviceID;
+
+        public UInt16 DeviceID
+        {
+            get
+            {
+                return _deviceID;
+            }
+            set
+            {
+                _deviceID = value;
+            }
+        }
+        public ListSessions()
+        {
+            _deviceID = 0xFFFF;
+        }
+
+        public ListSessions(UInt16 deviceID)
+        {
+            _deviceID = deviceID;
+        }
+
+        /// <summary>
+        /// The payload is always 0xFFFF; the stored _deviceID is not written into it, whatever the
+        /// caller passes.
+        /// </summary>
+        public override void PrepareData()
+        {
+            Byte[] payload = new Byte[2];
+            payload[0] = 0xFF;
+            payload[1] = 0xFF;
+            EndPoint = MessageIDs.EndPoints.Session;
+            Command = MessageIDs.Session.Requests.ListSessions;
+            Data = payload;
+        }
+    }
+}

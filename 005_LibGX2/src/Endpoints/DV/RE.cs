@@ -1,0 +1,14 @@
+namespace LibGX2.Endpoints.DV
+{
+    /// <summary>
+    /// Reset request with no payload on endpoint 0x4456, command 0x5245.
+    /// </summary>
+    public class RE : GXPacket
+    {
+        public RE() : base()
+        {
+            EndPoint = 0x4456;
+            Command = 0x5245;
+        }
+    }
+}

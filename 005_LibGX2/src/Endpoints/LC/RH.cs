@@ -1,0 +1,20 @@
+namespace LibGX2.Endpoints.LC {
+    /// <summary>
+    /// Request with no payload on endpoint 0x4C43, command 0x5248.
+    /// </summary>
+    public class RH : GXPacket {
+        public RH() : base() {
+            EndPoint = 0x4C43;
+            Command = 0x5248;
+        }
+
+        /// <summary>
+        /// Throws an ArgumentException if the packet has a different endpoint or command.
+        /// </summary>
+        public RH(GXPacket packet) : base() {
+            packet.CheckID(0x4C43,0x5248);
+            packet.Copy(this);
+        }
+
+    }
+}

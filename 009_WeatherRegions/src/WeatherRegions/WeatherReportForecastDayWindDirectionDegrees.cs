@@ -1,0 +1,38 @@
+namespace WeatherRegions
+{
+	using System.Xml;
+	using LayoutEngine;
+
+	/// <summary>
+	/// Shows daytime wind direction in degrees for one forecast day chosen by "day".
+	/// </summary>
+	public class WeatherReportForeCastDayWindDirectionDegrees : TextRegion
+	{
+		public new const string Tag = "forecast-day-wind-direction-degrees";
+
+		int day;
+		protected int _Location;
+
+		public WeatherReportForeCastDayWindDirectionDegrees(Display display)
+			: base(display)
+		{
+		}
+
+		public override string Text
+		{
+			// Day indexes Days directly, so it must be within the forecast's range.
+			get { return LcdInfo.WeatherReports.Instance[_Location].ForeCast.Days[day].DayWindDirectionDegrees; }
+		}
+
+		public override void Load(XmlElement xmlElement)
+		{
+			base.Load(xmlElement);
+			// Day defaults to 0, the first forecast entry, when the attribute is left out.
+			LoadAttribute(xmlElement, "day", ref day);
+
+			if (!LoadAttribute(xmlElement, "location", ref _Location))
+				_Location = ((LcdInfo.WeatherDisplay)this.Display).LocationID;
+
+		}
+	}
+}
