@@ -182,8 +182,8 @@ namespace GX_Logo
                 double ydx = dx / (double)bmp.Height;
                 double ydy = dy / (double)bmp.Height;
 
-                double sx = dest[0].X - srcwidth;
-                double sy = dest[0].Y - srcheight;
+                double sx = dest[0].X - (srcwidth * 0.5);
+                double sy = dest[0].Y - (srcheight * 0.5);
 
 
                 int x, y, xx, yy;

@@ -4,15 +4,12 @@ using System.Text;
 using LibGX2;
 using DriverCore;
 using DriverCore.Messages;
-using DriverCore.Messages.Display;
-using DriverCore.Messages.Drivers;
 using LibDriverCoreClient.Messages.Requests;
 using LibDriverCoreClient.Messages.Responses;
 using LibDriverCoreClient.Messages.Requests.Configuration;
 using LibDriverCoreClient.Messages.Responses.Configuration;
 using LibDriverCoreClient.Messages.Requests;
 
-using FastBitmapLib;
 
 using System.Threading;
 using System.Drawing.Imaging;

@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using LibGX2;
 using DriverCore;
-using DriverCore.Messages.Display;
 
 namespace LibDriverCoreClient.Messages.Requests
 {

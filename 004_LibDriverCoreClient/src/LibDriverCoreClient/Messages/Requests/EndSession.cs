@@ -1,7 +1,6 @@
 using System;
 using LibGX2;
 using DriverCore;
-using DriverCore.Messages.Display;
 
 namespace LibDriverCoreClient.Messages.Requests
 {
