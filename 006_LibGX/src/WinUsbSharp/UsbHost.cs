@@ -48,5 +48,4 @@ namespace WinUsbSharp
         public UInt16 Length;
     }
 
-    public delegate void DeviceEventDelegate(UsbDevice device);
 }
