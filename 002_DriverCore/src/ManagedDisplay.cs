@@ -481,7 +481,7 @@ namespace DriverCore
         public string DisplayKey { get { return _DisplayKey; } set { _DisplayKey = value; } }
 
         /// <summary>
-        /// Layout: ID (2), description length (2) and bytes, width, height, BPP, key length (2) and
+        /// Layout: ID (2), description length (2) and bytes, display type, width, height, BPP, key length (2) and
         /// bytes, then backlight type, steps, contrast type, steps.
         /// </summary>
         public byte[] GetEnumerationData()
@@ -498,6 +498,7 @@ namespace DriverCore
             data[2] = (byte)((DescData.Length & 0xff00) >> 8);
             data[3] = (byte)(DescData.Length & 0xff);
             Array.Copy(DescData, 0, data, 4, DescData.Length);
+            data[4 + DescData.Length] = (byte)_DisplayType;
             data[5 + DescData.Length] = (byte)((_Width & 0xff00) >> 8);
             data[6 + DescData.Length] = (byte)(_Width & 0xff);
             data[7 + DescData.Length] = (byte)((_Height & 0xff00) >> 8);

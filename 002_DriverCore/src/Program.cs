@@ -16,6 +16,13 @@ namespace DriverCore
         {
             try
             {
+                // "/console" runs the server in this console until "quit" is typed.
+                if (args.Length > 0 && args[0].ToLower() == "/console")
+                {
+                    MainApp.InteractiveRun();
+                    return;
+                }
+
                 ServiceBase[] ServicesToRun;
                 ServicesToRun = new ServiceBase[] 
                 { 

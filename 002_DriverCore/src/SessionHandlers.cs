@@ -320,7 +320,6 @@ namespace DriverCore
                         ss.SessionName = SessionName;
                         ss.ID = _MaxSession++;
                         ss.Display = HardwareManager.Displays[index];
-                        ss.Display.AddSession(ss);
                         ss.BacklightData = ss.Display.GetDefaultBacklight();
                         ss.Contrast = ss.Display.GetDefaultContrast();
                         _SessionList.Add(ss.ID, ss);
@@ -341,6 +340,7 @@ namespace DriverCore
                             ss.Settings = new SessionSettings();
                             _SessionSettingsList[ssKey] = ss.Settings;
                         }
+                        ss.Display.AddSession(ss);
                         ServerProtocolHandler handling = handler.Parent as ServerProtocolHandler;
                         if (handling != null)
                         {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using WinUsbSharp;
 using LibGX2;
+using Endpoints = LibGX2.Endpoints;
 using System.Threading;
 using log4net;
 
@@ -257,7 +258,7 @@ namespace DriverCore.GX
                 packet = _prot.ReadPacket();
                 if(packet == null)
                     packet= new GXPacket();
-            } while (packet.ReturnStatus != eReturnStatus.OK  || packet.ReturnStatus == null);
+            } while (packet.ReturnStatus != eReturnStatus.StatusOK  || packet.ReturnStatus == null);
 
             while(!_prot.Disconnected)
             {

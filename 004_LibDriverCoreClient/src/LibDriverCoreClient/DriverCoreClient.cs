@@ -263,15 +263,17 @@ namespace LibDriverCoreClient
             if (value == 1) return true;
             return false;
         }
-        public void DriverTestSettings (Int32 DriverID , String Settings)
+        public bool DriverTestSettings (Int32 DriverID , String Settings)
         {
             TestConfigData request = new TestConfigData((UInt16)DriverID,Settings);
             GXPacket response = SendSyncMessage(request);
+            return response.Data[0] == 1;
         }
-        public void DriverSetSettings(Int32 DriverID, String Settings)
+        public bool DriverSetSettings(Int32 DriverID, String Settings)
         {
             SetConfigData request = new SetConfigData((UInt16)DriverID, Settings);
-             SendSyncMessage(request);
+            GXPacket response = SendSyncMessage(request);
+            return response.Data[0] == 1;
         }
         public String GetConfigPanel(Int32 DriverID)
         {

@@ -36,8 +36,8 @@ namespace LibDriverCoreClient.Messages.Requests
         public override void PrepareData()
         {
             Byte[] payload = new Byte[2];
-            payload[0] = 0xFF;
-            payload[1] = 0xFF;
+            payload[0] = (Byte)(_deviceID >> 8);
+            payload[1] = (Byte)(_deviceID & 0xFF);
             EndPoint = MessageIDs.EndPoints.Session;
             Command = MessageIDs.Session.Requests.ListSessions;
             Data = payload;

@@ -19,13 +19,13 @@ namespace LibDriverCoreClient.Messages.Responses.Configuration
 
         }
         /// <summary>
-        /// Reads the driver id from bytes 0-1 and the response type from bytes 2-3; the data must
-        /// hold at least 4 bytes.
+        /// Reads the response type from bytes 0-1 and the driver id from bytes 2-3, as the server
+        /// writes them; the data must hold at least 4 bytes.
         /// </summary>
         internal AddDriverResponse(GXPacket message)
         {
-            _DriverID = Tools.ArrayToInt16(message.Data, 0);
-            _ResponseType = (AddDriverResponseType)Tools.ArrayToInt16(message.Data, 2);
+            _ResponseType = (AddDriverResponseType)Tools.ArrayToInt16(message.Data, 0);
+            _DriverID = Tools.ArrayToInt16(message.Data, 2);
         }
 
     }
