@@ -4,5 +4,8 @@ set -euo pipefail
 cd "$(dirname "$0")"
 dotnet build LcdSuite.sln -nologo -v quiet
 packages=$(dotnet nuget locals global-packages --list | sed 's/^global-packages: //')
+# The runner runs from the test folder, so that programs started in-process find their files there.
+cp -r "$packages/xunit.runner.console/2.9.3/tools/net472/." bin/Tests/
 export MONO_IOMAP=all
-xvfb-run -a mono "$packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe" bin/Tests/Tests.dll "$@"
+cd bin/Tests
+xvfb-run -a mono xunit.console.exe Tests.dll -noappdomain "$@"
