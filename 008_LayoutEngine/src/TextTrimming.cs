@@ -23,6 +23,10 @@ namespace LayoutEngine
 		/// <summary>
 		/// Trimming is done with fade
 		/// </summary>
-		Fade				=3
+		Fade				=3,
+		/// <summary>
+		/// Trimming is done by word, with an ellipsis where text was cut
+		/// </summary>
+		EllipsisWord		=4
 	};
 }
