@@ -6,6 +6,9 @@ using System.Threading;
 using DriverCore;
 using Xunit;
 
+// libgdiplus is not safe for drawing from several test threads at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Tests
 {
     /// <summary>

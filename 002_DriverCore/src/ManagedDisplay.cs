@@ -205,6 +205,9 @@ namespace DriverCore
         /// </summary>
         Session SelectSession ()
         {
+            // The worker and RemoveSession both select; the buckets are rebuilt on each call.
+            lock (this)
+            {
             SortSessions();
             if (_Exclusive.Count > 0)
                 return _Exclusive[0];
@@ -217,6 +220,7 @@ namespace DriverCore
             if (_ScreenSaver.Count > 0) 
                 return _ScreenSaver[0];
             return null;
+            }
         }
 
         /// <summary>
