@@ -26,7 +26,7 @@ public class CpuLoad : BaseApplet
 	public CpuLoad(DCCClientDevice device)
 		: base(device)
 	{
-		cpuPC = new PerformanceCounter("Processor", "% Processor time", "_Total");
+		cpuPC = new PerformanceCounter("Processor", "% Processor Time", "_Total");
 	}
 
 	protected override void MainLoop()

@@ -1354,34 +1354,34 @@ namespace WebWeather
     /// Each access reads the file again and returns a new Image, which the caller must dispose. The
     /// ID is used directly as the file name, so ID "26" loads c:\resources\weather\32x32\26.png.
     /// </summary>
-    public Image Small
+    public Bitmap Small
     {
       get
       {
 
-        return LoadImage(@"c:\resources\weather\32x32\" + _ID + ".png");
+        return (Bitmap)LoadImage(@"c:\resources\weather\32x32\" + _ID + ".png");
       }
     }
     /// <summary>
     /// Same rule as Small, from the 64x64 folder.
     /// </summary>
-    public Image Medium
+    public Bitmap Medium
     {
       get
       {
 
-        return LoadImage(@"c:\resources\weather\64x64\" + _ID + ".png");
+        return (Bitmap)LoadImage(@"c:\resources\weather\64x64\" + _ID + ".png");
       }
     }
     /// <summary>
     /// Same rule as Small, from the 128x128 folder.
     /// </summary>
-    public Image Large
+    public Bitmap Large
     {
       get
       {
 
-        return LoadImage(@"c:\resources\weather\128x128\" + _ID + ".png");
+        return (Bitmap)LoadImage(@"c:\resources\weather\128x128\" + _ID + ".png");
       }
     }
 
