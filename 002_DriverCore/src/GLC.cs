@@ -138,8 +138,8 @@ namespace DriverCore
         {
             XmlSettingsDictionary config = new XmlSettingsDictionary(ConfigString);
 
-            System.Console.WriteLine("Port = {0}", config["xPort"]);
-            System.Console.WriteLine("Baud = {0}", config["Baud"]);
+            System.Console.WriteLine("Port = {0}", config["COM"]);
+            System.Console.WriteLine("Baud = {0}", config["baud"]);
 
             return true;
         }
@@ -177,7 +177,9 @@ namespace DriverCore
                    _driver.Close();
                }
 
-               _driver.Open(config["COM"], uint.Parse(config["baud"]));
+               _Port = config["COM"];
+               _Baud = int.Parse(config["baud"]);
+               _driver.Open(_Port, (uint)_Baud);
 
                // The display is registered and the settings kept only when Open actually produced
                // an open port.

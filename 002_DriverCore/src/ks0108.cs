@@ -173,10 +173,10 @@ namespace DriverCore
 
         public string GetConfigPanel()
         {
-            // Only the PORT value is offered, shown as hexadecimal. SetSettings does not read it
-            // back into _Config.
+            // Only the PORT value is offered, shown as hexadecimal; SetSettings reads it back into
+            // _Config.
             string config = "<?xml version='1.0' encoding='utf-8' ?>" +
-                    "<ConfigPanel Width='250' Height='165' Title='Noritake 3900 Configuration'>" +
+                    "<ConfigPanel Width='250' Height='165' Title='KS0108 Configuration'>" +
                       "<Label x='5' y='5' Width='75' Height='20'  ID='IO'   Text='IO Adress (hex)' />" +
                       "<TextBox x='80' y='5' Width='150' Height='33' ID='PORT' Value='" + _Config.BaseAddr.ToString("x") + "'/>" +
                       "<Label x='5' y='30' Width='75' Height='20'  ID=''   Text='Width' />" +
@@ -206,6 +206,7 @@ namespace DriverCore
                     HardwareManager.RemoveDisplay(this);
 
                 _LastSettings = config;
+                _Config.BaseAddr = uint.Parse(config["PORT"], System.Globalization.NumberStyles.AllowHexSpecifier);
 
                 Setup(ref _Config);
                 

@@ -1,6 +1,8 @@
 // STAND-IN: a small working replacement for the outside driver library of the serial GLK graphic
 // panel, written from what GLC.cs calls. It opens the serial port and sends the panel's commands
-// (each starts with the command prefix 0xFE).
+// (each starts with the command prefix 0xFE). A pseudo-terminal, which has no modem lines for SerialPort
+// to set, is written as a plain file.
+using System.IO;
 using System.IO.Ports;
 
 namespace GlkDriver
@@ -15,21 +17,34 @@ namespace GlkDriver
         const byte AlmostFull = 16, AlmostEmpty = 96;
 
         SerialPort _port;
+        Stream _stream;
 
         public bool IsOpen
         {
-            get { return _port != null && _port.IsOpen; }
+            get { return _stream != null; }
         }
 
         public void Open(string port, uint baud)
         {
             _port = new SerialPort(port, (int)baud, Parity.None, 8, StopBits.One);
-            _port.Open();
+            try
+            {
+                _port.Open();
+                _stream = _port.BaseStream;
+            }
+            catch (IOException)
+            {
+                _port = null;
+                _stream = new FileStream(port, FileMode.Open, FileAccess.Write);
+            }
         }
 
         public void Close()
         {
+            if (_stream != null) _stream.Close();
             if (_port != null) _port.Close();
+            _stream = null;
+            _port = null;
         }
 
         /// <summary>
@@ -42,12 +57,12 @@ namespace GlkDriver
                 if (value)
                 {
                     Send(new byte[] { Command, FlowControlOn, AlmostFull, AlmostEmpty });
-                    _port.Handshake = Handshake.XOnXOff;
+                    if (_port != null) _port.Handshake = Handshake.XOnXOff;
                 }
                 else
                 {
                     Send(new byte[] { Command, FlowControlOff });
-                    _port.Handshake = Handshake.None;
+                    if (_port != null) _port.Handshake = Handshake.None;
                 }
             }
         }
@@ -64,7 +79,8 @@ namespace GlkDriver
 
         void Send(byte[] bytes)
         {
-            _port.Write(bytes, 0, bytes.Length);
+            _stream.Write(bytes, 0, bytes.Length);
+            _stream.Flush();
         }
     }
 }
