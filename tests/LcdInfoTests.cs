@@ -14,43 +14,86 @@ namespace Tests
 {
     /// <summary>
     /// LcdInfo started as a user starts it (bin/LcdInfo/LcdInfo.exe), against the server of the
-    /// tests, with the Media Center stand-in following bin/LcdInfo/MediaState.txt.
+    /// tests, with the Media Center stand-in following bin/LcdInfo/MediaState.txt and the weather
+    /// service stand-in running.
     /// </summary>
     public class LcdInfoProcess : IDisposable
     {
         public static readonly string Folder = Path.GetFullPath(Path.Combine(ServerFixture.Folder, "..", "LcdInfo"));
         public static string MediaStateFile { get { return Path.Combine(Folder, "MediaState.txt"); } }
+        public static string WeatherFolder { get { return Path.Combine(Folder, "Resources", "Weather"); } }
 
-        public readonly Process Process;
+        public readonly Process Process, WeatherService;
         public readonly PluginConfigurationInstance Plugins;
+        public readonly WeatherConfigurationInstance Weather;
+
+        static void ForgetWeather()
+        {
+            File.Delete(Path.Combine(WeatherFolder, "Locations.cfg"));
+            foreach (string cached in Directory.GetFiles(Path.Combine(WeatherFolder, "Cache"), "*.xml"))
+                File.Delete(cached);
+        }
 
         public LcdInfoProcess()
         {
             File.WriteAllText(MediaStateFile, "running=true\n");
+            ForgetWeather();
+            WeatherService = Wait.StartProgram("WeatherService");
             Process = Wait.StartProgram("LcdInfo");
             if (ChannelServices.GetChannel("tcp") == null)
                 ChannelServices.RegisterChannel(new TcpClientChannel(), false);
-            PluginConfiguration remote = (PluginConfiguration)Activator.GetObject(typeof(PluginConfiguration), "tcp://127.0.0.1:9985/PluginConfig");
-            Wait.Until(() => { try { return remote.GetInstance() != null; } catch (System.Runtime.Remoting.RemotingException) { return false; } }, "LcdInfo's channel", 20);
-            Plugins = remote.GetInstance();
+            try
+            {
+                Plugins = Remote(() => ((PluginConfiguration)Activator.GetObject(typeof(PluginConfiguration), "tcp://127.0.0.1:9985/PluginConfig")).GetInstance());
+                // WeatherConfig is served once the weather applet has started on the display.
+                Weather = Remote(() => ((WeatherConfiguration)Activator.GetObject(typeof(WeatherConfiguration), "tcp://127.0.0.1:9985/WeatherConfig")).GetInstance());
+                AllSessionsUp();
+            }
+            catch
+            {
+                Dispose();
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// Waits for every applet's session (clock, CPU, Media Center, three weather screens): a
+        /// session created later would take the display.
+        /// </summary>
+        public static void AllSessionsUp()
+        {
+            DriverCoreClient client = new DriverCoreClient();
+            client.Connect();
+            Wait.Until(() => client.ListSessions(0xFFFF).Count() == 6, "the six sessions", 20);
+            client.Dispose();
+        }
+
+        static T Remote<T>(Func<T> connect) where T : class
+        {
+            T instance = null;
+            Wait.Until(() => { try { instance = connect(); return true; } catch (System.Runtime.Remoting.RemotingException) { return false; } }, "LcdInfo's " + typeof(T).Name, 20);
+            return instance;
         }
 
         public void Dispose()
         {
-            Process.Kill();
-            Process.WaitForExit();
+            foreach (Process process in new[] { Process, WeatherService })
+            {
+                if (!process.HasExited) process.Kill();
+                process.WaitForExit();
+            }
             File.Delete(MediaStateFile);
+            ForgetWeather();
         }
     }
 
-    [Collection("server")]
-    public class LcdInfoTests : IClassFixture<LcdInfoProcess>, IDisposable
+    public abstract class LcdInfoTestBase : IClassFixture<LcdInfoProcess>, IDisposable
     {
-        readonly ServerFixture _Server;
-        readonly LcdInfoProcess _LcdInfo;
-        readonly DriverCoreClient _Client = new DriverCoreClient();
+        protected readonly ServerFixture _Server;
+        protected readonly LcdInfoProcess _LcdInfo;
+        protected readonly DriverCoreClient _Client = new DriverCoreClient();
 
-        public LcdInfoTests(ServerFixture server, LcdInfoProcess lcdInfo)
+        protected LcdInfoTestBase(ServerFixture server, LcdInfoProcess lcdInfo)
         {
             _Server = server;
             _LcdInfo = lcdInfo;
@@ -63,23 +106,76 @@ namespace Tests
             _Client.Dispose();
         }
 
-        SessionListItem[] Sessions()
+        protected SessionListItem[] Sessions()
         {
             return _Client.ListSessions(0xFFFF).Items;
         }
 
-        /// <summary>Makes the applet's session the one shown and returns its next frame.</summary>
-        byte[] Show(string sessionName)
+        /// <summary>
+        /// Shows the session alone, the others disabled until the result is disposed.
+        /// </summary>
+        protected IDisposable Alone(string sessionName)
         {
             Wait.Until(() => Sessions().Any(s => s.SessionName == sessionName), "the session " + sessionName, 20);
-            _Client.SetActiveSession(Sessions().First(s => s.SessionName == sessionName).SessionID);
+            foreach (SessionListItem session in Sessions())
+                _Client.SetSessionOptions(session.SessionID, session.SessionName == sessionName, false);
             Thread.Sleep(1500);
-            return _Server.Display.LastFrame;
+            return new Restore(this);
         }
 
-        static bool Dark(byte[] frame, int x, int y) { return frame[y * 240 + x] != 0; }
+        class Restore : IDisposable
+        {
+            readonly LcdInfoTestBase _Tests;
+            public Restore(LcdInfoTestBase tests) { _Tests = tests; }
+            public void Dispose()
+            {
+                foreach (SessionListItem session in _Tests.Sessions())
+                    _Tests._Client.SetSessionOptions(session.SessionID, true, false);
+            }
+        }
 
-        static int DarkIn(byte[] frame, int left, int top, int right, int bottom)
+        protected byte[] Frame { get { return _Server.Display.LastFrame; } }
+
+        /// <summary>Text as a layout's text region draws it on a 240x64 display.</summary>
+        static byte[] Drawn(int x, int y, int width, string text)
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "drawn-" + Guid.NewGuid().ToString("N"));
+            LayoutEngine.LayoutManager.ResourceDir = folder;
+            try
+            {
+                LayoutEngine.Display display = new LayoutEngine.Display();
+                display.Size = new System.Drawing.Size(240, 64);
+                LayoutEngine.LayoutManager manager = new LayoutEngine.LayoutManager(display);
+                display.LayoutManager = manager;
+                Directory.CreateDirectory(display.ResourceFolder);
+                File.WriteAllText(Path.Combine(display.ResourceFolder, "text.xml"),
+                    string.Format("<layout><text x='{0}' y='{1}' width='{2}' height='16'>{3}</text></layout>", x, y, width, text));
+                manager.Layout = new LayoutEngine.Layout("text", display);
+                manager.Layout.Update();
+                // Dithered as the weather display sends it.
+                return FastBitmap.Buffers.GetMonochromeBuffer(FastBitmap.BitmapDithers.Floyd(manager.Layout.Buffer, display.Size, System.Drawing.Color.White, System.Drawing.Color.Black, false));
+            }
+            finally
+            {
+                LayoutEngine.LayoutManager.ResourceDir = null;
+                Directory.Delete(folder, true);
+            }
+        }
+
+        protected static void AssertShows(byte[] frame, int x, int y, int width, string text)
+        {
+            // Dithering carries a little from the neighbouring regions, so a few edge pixels may differ.
+            byte[] expected = Drawn(x, y, width, text);
+            int drawn = DarkIn(expected, x, y, x + width, y + 16), differing = 0;
+            for (int row = y; row < y + 16; row++)
+                for (int column = x; column < x + width; column++)
+                    if (Dark(frame, column, row) != Dark(expected, column, row)) differing++;
+            Assert.True(drawn > 0 && differing <= Math.Max(2, drawn / 5), string.Format("\"{0}\": {1} of {2} pixels differ", text, differing, drawn));
+        }
+
+        protected static bool Dark(byte[] frame, int x, int y) { return frame[y * 240 + x] != 0; }
+
+        protected static int DarkIn(byte[] frame, int left, int top, int right, int bottom)
         {
             int n = 0;
             for (int x = left; x < right; x++)
@@ -87,12 +183,23 @@ namespace Tests
                     if (Dark(frame, x, y)) n++;
             return n;
         }
+    }
+
+    [Collection("server")]
+    public class LcdInfoTests : LcdInfoTestBase
+    {
+        public LcdInfoTests(ServerFixture server, LcdInfoProcess lcdInfo) : base(server, lcdInfo) { }
 
         [Fact]
         public void ClockShowsTheTimeAndTheSecondsBar()
         {
-            byte[] frame = Show("Clock");
-            int second = DateTime.Now.Second;
+            byte[] frame;
+            int second;
+            using (Alone("Clock"))
+            {
+                frame = Frame;
+                second = DateTime.Now.Second;
+            }
             Assert.True(DarkIn(frame, 0, 0, 240, 58) > 500, "the time in large digits");
             int filled = Enumerable.Range(0, 240).Count(x => Dark(frame, x, 62));
             int expected = (int)(second / 60.0 * 239);
@@ -102,33 +209,89 @@ namespace Tests
         [Fact]
         public void CpuLoadGraphRisesUnderLoad()
         {
-            Show("CPU Load");
+            using (Alone("CPU Load"))
+            {
             bool busy = true;
             Thread load = new Thread(() => { while (busy) { } });
             load.Start();
             try
             {
                 Thread.Sleep(4000);
-                byte[] frame = _Server.Display.LastFrame;
+                byte[] frame = Frame;
                 Assert.Equal(6, Enumerable.Range(45, 6).Count(y => Dark(frame, 237, y)));
             }
             finally
             {
                 busy = false;
             }
+            }
         }
 
         [Fact]
         public void MediaCenterFollowsTheNavigation()
         {
-            byte[] windows = Show("Media Center");
-            // The "windows" layout: the time in large digits across the top.
-            Assert.True(DarkIn(windows, 60, 0, 240, 16) > 20);
+            using (Alone("Media Center"))
+            {
+                // The "windows" layout: the time in large digits across the top.
+                Assert.True(DarkIn(Frame, 60, 0, 240, 16) > 20);
 
-            File.AppendAllText(LcdInfoProcess.MediaStateFile, "navigation=NavigationStateTV\n");
-            Wait.Until(() => DarkIn(_Server.Display.LastFrame, 60, 0, 240, 16) == 0, "the TV layout's small title");
-            Assert.True(DarkIn(_Server.Display.LastFrame, 0, 0, 60, 16) > 0);
+                File.AppendAllText(LcdInfoProcess.MediaStateFile, "navigation=NavigationStateTV\n");
+                Wait.Until(() => DarkIn(Frame, 60, 0, 240, 16) == 0, "the TV layout's small title");
+                Assert.True(DarkIn(Frame, 0, 0, 60, 16) > 0);
+            }
         }
+
+        [Fact]
+        public void WeatherScreensShowEachLocationsValues()
+        {
+            using (Alone("Weather Location\\currentAmsterdam, Netherlands"))
+            {
+                AssertShows(Frame, 0, 16, 40, "7");
+                AssertShows(Frame, 40, 16, 160, "Light Rain");
+                AssertShows(Frame, 0, 32, 40, "87");
+            }
+            using (Alone("Weather Location\\forecastAmsterdam, Netherlands"))
+            {
+                AssertShows(Frame, 80, 16, 80, "Tuesday");
+                AssertShows(Frame, 80, 32, 40, "8");
+            }
+            using (Alone("Weather Global\\overview"))
+            {
+                AssertShows(Frame, 200, 0, 40, "7");
+                AssertShows(Frame, 200, 16, 40, "N/A");
+            }
+        }
+
+        [Fact]
+        public void WeatherLocationsAreFoundAddedAndShown()
+        {
+            Assert.Empty(_LcdInfo.Weather.FindLocation("Atlantis"));
+            WeatherLocation london = Assert.Single(_LcdInfo.Weather.FindLocation("london"));
+            Assert.Equal("UKXX0085", london.ID);
+            Assert.Equal("London, United Kingdom", london.Description);
+
+            Assert.True(_LcdInfo.Weather.AddLocation(london.ID));
+            try
+            {
+                Assert.False(_LcdInfo.Weather.AddLocation(london.ID));
+                Assert.Contains("UKXX0085", File.ReadAllText(Path.Combine(LcdInfoProcess.WeatherFolder, "Locations.cfg")));
+                Assert.Contains(_LcdInfo.Weather.GetLocations(), l => l.ID == "UKXX0085" && l.Description == "London, United Kingdom");
+                using (Alone("Weather Location\\currentLondon, United Kingdom"))
+                    AssertShows(Frame, 40, 16, 160, "Cloudy");
+            }
+            finally
+            {
+                Assert.True(_LcdInfo.Weather.RemoveLocation(london.ID));
+            }
+            Wait.Until(() => !Sessions().Any(s => s.SessionName.Contains("London")), "London's screens to go", 20);
+        }
+    }
+
+    /// <summary>Switching applets restarts them all, so this runs against an LcdInfo of its own.</summary>
+    [Collection("server")]
+    public class LcdInfoAppletStateTests : LcdInfoTestBase
+    {
+        public LcdInfoAppletStateTests(ServerFixture server, LcdInfoProcess lcdInfo) : base(server, lcdInfo) { }
 
         [Fact]
         public void AppletSwitchedOffThroughPluginConfigurationLeavesTheDisplay()
@@ -144,7 +307,6 @@ namespace Tests
             finally
             {
                 _LcdInfo.Plugins.SetAppletState("Digital Clock", true);
-                Wait.Until(() => Sessions().Count() == 3, "the applets to start again", 20);
             }
         }
     }

@@ -139,6 +139,9 @@ namespace LibDriverCoreClient
                 // There is a transID
                 log.Info("Messages on queue");
                 log.Info("Incoming message : " + message.TransactionID);
+                // Other threads add requests while this one reads the list.
+                lock (_WaitList)
+                {
                 foreach (UInt16 key in _WaitList.Keys)
                 {
                     log.Info(key.ToString ());
@@ -157,6 +160,7 @@ namespace LibDriverCoreClient
                     }
                     cb.Message = message;
                     cb.Pulse();
+                }
                 }
             }
             // Errors

@@ -44,7 +44,8 @@ namespace LcdInfo
         {
             ConfigManager.Instance.RegisterApplet("Media Center", typeof(MCE));
             ConfigManager.Instance.RegisterApplet("Digital Clock", typeof(DigitalClock));
-            ConfigManager.Instance.RegisterApplet("CPU Load", typeof(CpuLoad));            
+            ConfigManager.Instance.RegisterApplet("CPU Load", typeof(CpuLoad));
+            ConfigManager.Instance.RegisterApplet("Weather", typeof(WeatherApplet));
         }
 
         /// <summary>

@@ -48,7 +48,7 @@ namespace LcdInfo
         {
             _Location = location;
             _sess = sess;
-            AppName = "Weather";
+            AppName = "weather";
         }
 
         public override void Update()

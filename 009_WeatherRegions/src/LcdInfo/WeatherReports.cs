@@ -18,9 +18,14 @@ namespace LcdInfo
     {
       get
       {
-        if (_Instance == null)
-          _Instance = new WeatherReports();
-        return _Instance;
+        // The weather applet's constructor and its thread both ask for it at start; one instance
+        // must serve both (the second would register WeatherConfig again).
+        lock (typeof(WeatherReports))
+        {
+          if (_Instance == null)
+            _Instance = new WeatherReports();
+          return _Instance;
+        }
       }
     }
 

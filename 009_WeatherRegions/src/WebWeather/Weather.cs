@@ -16,7 +16,7 @@ namespace WebWeather
             WebClient webClient = new WebClient();
             // The location name is appended to the query unencoded, so spaces or '&' change the
             // request.
-            byte[] bytes = webClient.DownloadData("http://xoap.weather.com/search/search?where=" + locationName);
+            byte[] bytes = webClient.DownloadData(WeatherSettings.BaseUrl + "search/search?where=" + locationName);
             string input = System.Text.Encoding.UTF8.GetString(bytes);
             return new WeatherLocations(input);
         }
@@ -47,7 +47,7 @@ namespace WebWeather
             else
             {
                 // The loc flag is never used; unit=m requests metric units.
-                string url = string.Format("http://xoap.weather.com/weather/local/{0}?prod=xoap&par={1}&key={2}&unit=m", location, WeatherSettings.LicenseKey, WeatherSettings.PartnerID);
+                string url = string.Format(WeatherSettings.BaseUrl + "weather/local/{0}?prod=xoap&par={1}&key={2}&unit=m", location, WeatherSettings.PartnerID, WeatherSettings.LicenseKey);
                 if (cc)
                 {
                     url += "&cc=*";

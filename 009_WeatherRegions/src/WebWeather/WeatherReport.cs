@@ -1359,7 +1359,7 @@ namespace WebWeather
       get
       {
 
-        return (Bitmap)LoadImage(@"c:\resources\weather\32x32\" + _ID + ".png");
+        return (Bitmap)LoadImage(LayoutManager.ResourceDir + @"\Weather\32x32\" + _ID + ".png");
       }
     }
     /// <summary>
@@ -1370,7 +1370,7 @@ namespace WebWeather
       get
       {
 
-        return (Bitmap)LoadImage(@"c:\resources\weather\64x64\" + _ID + ".png");
+        return (Bitmap)LoadImage(LayoutManager.ResourceDir + @"\Weather\64x64\" + _ID + ".png");
       }
     }
     /// <summary>
@@ -1381,7 +1381,7 @@ namespace WebWeather
       get
       {
 
-        return (Bitmap)LoadImage(@"c:\resources\weather\128x128\" + _ID + ".png");
+        return (Bitmap)LoadImage(LayoutManager.ResourceDir + @"\Weather\128x128\" + _ID + ".png");
       }
     }
 
