@@ -87,13 +87,14 @@ namespace Tests
         }
     }
 
-    public abstract class LcdInfoTestBase : IClassFixture<LcdInfoProcess>, IDisposable
+    [Collection("server")]
+    public class LcdInfoTests : IClassFixture<LcdInfoProcess>, IDisposable
     {
-        protected readonly ServerFixture _Server;
-        protected readonly LcdInfoProcess _LcdInfo;
-        protected readonly DriverCoreClient _Client = new DriverCoreClient();
+        readonly ServerFixture _Server;
+        readonly LcdInfoProcess _LcdInfo;
+        readonly DriverCoreClient _Client = new DriverCoreClient();
 
-        protected LcdInfoTestBase(ServerFixture server, LcdInfoProcess lcdInfo)
+        public LcdInfoTests(ServerFixture server, LcdInfoProcess lcdInfo)
         {
             _Server = server;
             _LcdInfo = lcdInfo;
@@ -106,7 +107,7 @@ namespace Tests
             _Client.Dispose();
         }
 
-        protected SessionListItem[] Sessions()
+        SessionListItem[] Sessions()
         {
             return _Client.ListSessions(0xFFFF).Items;
         }
@@ -114,7 +115,7 @@ namespace Tests
         /// <summary>
         /// Shows the session alone, the others disabled until the result is disposed.
         /// </summary>
-        protected IDisposable Alone(string sessionName)
+        IDisposable Alone(string sessionName)
         {
             Wait.Until(() => Sessions().Any(s => s.SessionName == sessionName), "the session " + sessionName, 20);
             foreach (SessionListItem session in Sessions())
@@ -125,8 +126,8 @@ namespace Tests
 
         class Restore : IDisposable
         {
-            readonly LcdInfoTestBase _Tests;
-            public Restore(LcdInfoTestBase tests) { _Tests = tests; }
+            readonly LcdInfoTests _Tests;
+            public Restore(LcdInfoTests tests) { _Tests = tests; }
             public void Dispose()
             {
                 foreach (SessionListItem session in _Tests.Sessions())
@@ -134,7 +135,7 @@ namespace Tests
             }
         }
 
-        protected byte[] Frame { get { return _Server.Display.LastFrame; } }
+        byte[] Frame { get { return _Server.Display.LastFrame; } }
 
         /// <summary>Text as a layout's text region draws it on a 240x64 display.</summary>
         static byte[] Drawn(int x, int y, int width, string text)
@@ -162,7 +163,7 @@ namespace Tests
             }
         }
 
-        protected static void AssertShows(byte[] frame, int x, int y, int width, string text)
+        static void AssertShows(byte[] frame, int x, int y, int width, string text)
         {
             // Dithering carries a little from the neighbouring regions, so a few edge pixels may differ.
             byte[] expected = Drawn(x, y, width, text);
@@ -173,9 +174,9 @@ namespace Tests
             Assert.True(drawn > 0 && differing <= Math.Max(2, drawn / 5), string.Format("\"{0}\": {1} of {2} pixels differ", text, differing, drawn));
         }
 
-        protected static bool Dark(byte[] frame, int x, int y) { return frame[y * 240 + x] != 0; }
+        static bool Dark(byte[] frame, int x, int y) { return frame[y * 240 + x] != 0; }
 
-        protected static int DarkIn(byte[] frame, int left, int top, int right, int bottom)
+        static int DarkIn(byte[] frame, int left, int top, int right, int bottom)
         {
             int n = 0;
             for (int x = left; x < right; x++)
@@ -183,12 +184,6 @@ namespace Tests
                     if (Dark(frame, x, y)) n++;
             return n;
         }
-    }
-
-    [Collection("server")]
-    public class LcdInfoTests : LcdInfoTestBase
-    {
-        public LcdInfoTests(ServerFixture server, LcdInfoProcess lcdInfo) : base(server, lcdInfo) { }
 
         [Fact]
         public void ClockShowsTheTimeAndTheSecondsBar()
@@ -285,19 +280,13 @@ namespace Tests
             }
             Wait.Until(() => !Sessions().Any(s => s.SessionName.Contains("London")), "London's screens to go", 20);
         }
-    }
-
-    /// <summary>Switching applets restarts them all, so this runs against an LcdInfo of its own.</summary>
-    [Collection("server")]
-    public class LcdInfoAppletStateTests : LcdInfoTestBase
-    {
-        public LcdInfoAppletStateTests(ServerFixture server, LcdInfoProcess lcdInfo) : base(server, lcdInfo) { }
 
         [Fact]
         public void AppletSwitchedOffThroughPluginConfigurationLeavesTheDisplay()
         {
             Assert.Contains(_LcdInfo.Plugins.ListApplets(), a => a.ID == "Digital Clock" && a.CanRun);
             Wait.Until(() => Sessions().Any(s => s.SessionName == "Clock"), "the clock", 20);
+            int[] before = Sessions().Select(s => (int)s.SessionID).ToArray();
             _LcdInfo.Plugins.SetAppletState("Digital Clock", false);
             try
             {
@@ -307,6 +296,8 @@ namespace Tests
             finally
             {
                 _LcdInfo.Plugins.SetAppletState("Digital Clock", true);
+                // Every applet starts again with a new session.
+                Wait.Until(() => Sessions().Count(s => !before.Contains(s.SessionID)) == 6, "the applets to start again", 20);
             }
         }
     }

@@ -11,6 +11,9 @@ namespace DriverCore
             VirtualDisplay.RegisterDriver();
             GX_Manager.RegisterDriver();
             GLC.RegisterDriver();
+            N3900.RegisterDriver();
+            ks0108.RegisterDriver();
+            RawG15.RegisterDriver();
         }
     }
 }

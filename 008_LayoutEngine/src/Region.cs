@@ -16,7 +16,6 @@ namespace LayoutEngine
 		protected const string RepeatTag = "repeat";
 		protected const string DurationTag = "duration";
 
-		static Font defaultFont;
 
 		#region Fields
 		protected Display _display;
@@ -28,6 +27,7 @@ namespace LayoutEngine
 		int duration;
 		float opacity = 1.0f;
 		int offsetX;
+		Font defaultFont;
 		#endregion
 
 		#region Properties
@@ -47,6 +47,7 @@ namespace LayoutEngine
 		/// </summary>
 		public virtual bool Invalid { get { return invalid; } }
 
+		/// <summary>Each region has a font of its own: fonts are not shared between drawing threads.</summary>
 		protected virtual Font Font
 		{
 			get

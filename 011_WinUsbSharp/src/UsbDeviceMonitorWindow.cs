@@ -30,6 +30,20 @@ namespace WinUsbSharp
 			base.CreateHandle(cp);
 		}
 
+		public override void DestroyHandle()
+		{
+			try
+			{
+				base.DestroyHandle();
+			}
+			catch (InvalidCastException)
+			{
+				// Mono's X11 driver takes every window for a control's and fails on this one:
+				// the window is let go instead.
+				ReleaseHandle();
+			}
+		}
+
 		protected override void WndProc(ref Message m)
 		{
 			if (m.Msg == WM_DEVICECHANGE && m.LParam != IntPtr.Zero)
