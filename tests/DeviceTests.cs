@@ -139,7 +139,7 @@ namespace Tests
             {
                 try
                 {
-                    Thread.Sleep(500);
+                    Wait.Until(() => { try { new System.Net.Sockets.TcpClient("127.0.0.1", 9987).Close(); return true; } catch (System.Net.Sockets.SocketException) { return false; } }, "the GX2 panel");
                     Drive("GX2 USB Display driver", null, "Stand-in GX2", 240, 64, FileOf(Path.Combine(panelFolder, "gx2.frame")), RowsOfBits(240, 64), () =>
                     {
                         int display = _Client.ListDevices().Cast<DeviceListItem>().Single(d => d.Description == "Stand-in GX2").DisplayID;

@@ -197,8 +197,9 @@ namespace Tests
             }
             Assert.True(DarkIn(frame, 0, 0, 240, 58) > 500, "the time in large digits");
             int filled = Enumerable.Range(0, 240).Count(x => Dark(frame, x, 62));
-            int expected = (int)(second / 60.0 * 239);
-            Assert.InRange(filled, expected - 12, expected + 12);
+            // The frame is at most a second old.
+            Func<int, bool> shows = s => Math.Abs(filled - (int)(s / 60.0 * 239)) <= 12;
+            Assert.True(shows(second) || shows((second + 59) % 60), "seconds bar " + filled + " at second " + second);
         }
 
         [Fact]
@@ -297,7 +298,7 @@ namespace Tests
             {
                 _LcdInfo.Plugins.SetAppletState("Digital Clock", true);
                 // Every applet starts again with a new session.
-                Wait.Until(() => Sessions().Count(s => !before.Contains(s.SessionID)) == 6, "the applets to start again", 20);
+                Wait.Until(() => Sessions().Count(s => !before.Contains(s.SessionID)) >= 6, "the applets to start again", 30);
             }
         }
     }

@@ -15,6 +15,7 @@ namespace LayoutEngine
 		public const string Tag = "region";
 		protected const string RepeatTag = "repeat";
 		protected const string DurationTag = "duration";
+		internal static readonly object PaintLock = new object();
 
 
 		#region Fields
@@ -113,6 +114,9 @@ namespace LayoutEngine
 			int width = Math.Max(1, Width), height = Math.Max(1, Height);
 			if (buffer == null || buffer.Width != width || buffer.Height != height)
 				buffer = new Bitmap(width, height);
+			// Mono's GDI+ breaks its fonts when several threads draw text at once: the layouts of
+			// all displays and applets paint one at a time.
+			lock (PaintLock)
 			using (Graphics g = Graphics.FromImage(buffer))
 			{
 				g.TextRenderingHint = TextRenderingHint.SingleBitPerPixelGridFit;

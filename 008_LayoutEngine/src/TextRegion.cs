@@ -37,6 +37,7 @@ namespace LayoutEngine
 		{
 			get
 			{
+				lock (PaintLock)
 				using (Bitmap b = new Bitmap(1, 1))
 				using (Graphics g = Graphics.FromImage(b))
 				using (StringFormat format = Format(StringTrimming.None))
