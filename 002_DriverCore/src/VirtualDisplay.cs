@@ -29,7 +29,8 @@ namespace DriverCore
 
         public VirtualDisplay()
         {
-            _Backlight = Color.FromArgb(GetDefaultBacklight()[0], GetDefaultBacklight()[1], GetDefaultBacklight()[2]);
+            byte[] backlight = GetDefaultBacklight();
+            _Backlight = Color.FromArgb(backlight[0], backlight[1], backlight[2]);
             _Contrast = GetDefaultContrast();
         }
 
