@@ -283,6 +283,17 @@ namespace Tests
         }
 
         [Fact]
+        public void AppletsComeBackAfterTheServerRestarts()
+        {
+            // Stopped long enough for LcdInfo's retries to be refused.
+            DriverCore.MainApp.stop();
+            Thread.Sleep(3000);
+            _Server.Start();
+            LcdInfoProcess.AllSessionsUp();
+            Assert.False(_LcdInfo.Process.HasExited);
+        }
+
+        [Fact]
         public void AppletSwitchedOffThroughPluginConfigurationLeavesTheDisplay()
         {
             Assert.Contains(_LcdInfo.Plugins.ListApplets(), a => a.ID == "Digital Clock" && a.CanRun);

@@ -59,7 +59,8 @@ using log4net;
 		/// </summary>
 		public void Disconnect()
 		{
-			if ( _client != null && _client.Connected)
+			// Closing an already closed client does nothing; asking a closed one Connected throws.
+			if ( _client != null)
 			{
 				_client.Close();
 			}
