@@ -266,9 +266,14 @@ namespace Tests
             Assert.Equal("UKXX0085", london.ID);
             Assert.Equal("London, United Kingdom", london.Description);
 
+            // Switching an applet starts every applet anew: the stopped weather applet makes no screens.
+            _LcdInfo.Plugins.SetAppletState("Digital Clock", false);
             Assert.True(_LcdInfo.Weather.AddLocation(london.ID));
             try
             {
+                OneSessionPerWeatherScreen(5);
+                _LcdInfo.Plugins.SetAppletState("Digital Clock", true);
+                OneSessionPerWeatherScreen(5);
                 Assert.False(_LcdInfo.Weather.AddLocation(london.ID));
                 Assert.Contains("UKXX0085", File.ReadAllText(Path.Combine(LcdInfoProcess.WeatherFolder, "Locations.cfg")));
                 Assert.Contains(_LcdInfo.Weather.GetLocations(), l => l.ID == "UKXX0085" && l.Description == "London, United Kingdom");
@@ -277,9 +282,24 @@ namespace Tests
             }
             finally
             {
+                _LcdInfo.Plugins.SetAppletState("Digital Clock", true);
                 Assert.True(_LcdInfo.Weather.RemoveLocation(london.ID));
             }
             Wait.Until(() => !Sessions().Any(s => s.SessionName.Contains("London")), "London's screens to go", 20);
+            OneSessionPerWeatherScreen(3);
+            LcdInfoProcess.AllSessionsUp();
+        }
+
+        /// <summary>Waits until each weather screen has one session, and keeps it for 3 s.</summary>
+        void OneSessionPerWeatherScreen(int screens)
+        {
+            Stopwatch held = new Stopwatch();
+            Wait.Until(() =>
+            {
+                string[] names = Sessions().Select(s => s.SessionName).Where(n => n.StartsWith("Weather")).ToArray();
+                if (names.Length == screens && names.Distinct().Count() == screens) held.Start(); else held.Reset();
+                return held.Elapsed.TotalSeconds >= 3;
+            }, screens + " weather screens with one session each", 30);
         }
 
         [Fact]

@@ -30,12 +30,16 @@ namespace LcdInfo
         /// <summary>
         /// Any change to the place list rebuilds every screen, so places that were removed lose
         /// their sessions and new places get theirs. This runs on whatever thread raises the event,
-        /// so it can touch _Clients while MainLoop is running.
+        /// so _Clients is locked; an applet that is not running makes no screens.
         /// </summary>
         void Instance_OnListChanged()
         {
-            DestroySessions();
-            CreateSessions();
+            lock (_Clients)
+            {
+                DestroySessions();
+                if (Running)
+                    CreateSessions();
+            }
         }
 
         protected override void MainLoop()
@@ -60,7 +64,9 @@ namespace LcdInfo
             }
 
             // Kill all the sessions;  
-            DestroySessions();
+            WeatherReports.Instance.OnListChanged -= Instance_OnListChanged;
+            lock (_Clients)
+                DestroySessions();
             
         }
 
@@ -79,7 +85,8 @@ namespace LcdInfo
 
         protected override void InitSession()
         {
-            CreateSessions();
+            // Rebuilt, so that screens made by a list change while starting are not doubled.
+            Instance_OnListChanged();
         }
 
         private void CreateSessions()
