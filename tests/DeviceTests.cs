@@ -45,7 +45,7 @@ namespace Tests
         /// pattern and waits for the stand-in to hold what <paramref name="expected"/> says; then
         /// removes the driver again.
         /// </summary>
-        void Drive(string driverName, string settings, string description, int width, int height, Func<byte[]> held, byte[] expected, Action more = null)
+        void Drive(string driverName, string settings, string description, int width, int height, Func<byte[]> held, byte[] expected, Action<int> more = null)
         {
             DriverListItem driver = _Client.ListDrivers().Cast<DriverListItem>().Single(d => d.ShortDescription == driverName);
             int id = _Client.AddDriver(driver.DriverID).DriverID;
@@ -61,7 +61,7 @@ namespace Tests
                 int session = _Client.CreateSession(display.DisplayID, "device test");
                 _Client.SendFrame(session, eImageFormat.Mono_1_bit, false, width, height, ePriority.Normal, Pattern(width, height), true);
                 Wait.Until(() => { byte[] now = held(); return now != null && now.SequenceEqual(expected); }, "the frame in " + driverName + "'s stand-in");
-                if (more != null) more();
+                if (more != null) more(id);
                 _Client.EndSession(session);
             }
             finally
@@ -84,6 +84,16 @@ namespace Tests
             return "<XmlSettings>" + items + "</XmlSettings>";
         }
 
+        /// <summary>Tests good and bad settings, which leaves the running display as it is.</summary>
+        Action<int> TestsSettings(string good, string bad)
+        {
+            return id =>
+            {
+                Assert.True(_Client.DriverTestSettings(id, good));
+                Assert.False(_Client.DriverTestSettings(id, bad));
+            };
+        }
+
         [Fact]
         public void N3900TakesColumnsOfEightRows()
         {
@@ -93,7 +103,8 @@ namespace Tests
                     for (int bit = 0; bit < 8; bit++)
                         if (Lit(x, row * 8 + bit)) expected[i] |= (byte)(0x80 >> bit);
             Drive("Noritake 3900 series display", Settings("PORT", "278", "WIDTH", "128", "HEIGHT", "64", "Bright", "3"),
-                "N3900 Driver", 128, 64, FileOf("n3900.screen"), expected);
+                "N3900 Driver", 128, 64, FileOf("n3900.screen"), expected,
+                TestsSettings(Settings("PORT", "3bc", "WIDTH", "256", "HEIGHT", "32", "Bright", "5"), Settings("PORT", "3bc", "WIDTH", "abc", "HEIGHT", "32", "Bright", "5")));
             Assert.Equal("port=278 width=128 height=64 bright=3", File.ReadAllText("n3900.setup").Trim());
         }
 
@@ -105,7 +116,8 @@ namespace Tests
                 for (int x = 0; x < 128; x++, i++)
                     for (int bit = 0; bit < 8; bit++)
                         if (Lit(x, page * 8 + bit)) expected[i] |= (byte)(1 << bit);
-            Drive("KS0108 based display", Settings("PORT", "278"), "ks0108 Driver", 128, 64, FileOf("ks0108.screen"), expected);
+            Drive("KS0108 based display", Settings("PORT", "278"), "ks0108 Driver", 128, 64, FileOf("ks0108.screen"), expected,
+                TestsSettings(Settings("PORT", "3bc"), Settings("PORT", "3zz")));
             Assert.Equal("port=278", File.ReadAllText("ks0108.setup").Trim());
         }
 
@@ -140,7 +152,7 @@ namespace Tests
                 try
                 {
                     Wait.Until(() => { try { new System.Net.Sockets.TcpClient("127.0.0.1", 9987).Close(); return true; } catch (System.Net.Sockets.SocketException) { return false; } }, "the GX2 panel");
-                    Drive("GX2 USB Display driver", null, "Stand-in GX2", 240, 64, FileOf(Path.Combine(panelFolder, "gx2.frame")), RowsOfBits(240, 64), () =>
+                    Drive("GX2 USB Display driver", null, "Stand-in GX2", 240, 64, FileOf(Path.Combine(panelFolder, "gx2.frame")), RowsOfBits(240, 64), id =>
                     {
                         int display = _Client.ListDevices().Cast<DeviceListItem>().Single(d => d.Description == "Stand-in GX2").DisplayID;
                         Assert.Equal(200, _Client.GetDefaultContrast(display));

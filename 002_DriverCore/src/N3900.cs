@@ -178,7 +178,20 @@ namespace DriverCore
 
         public bool TestSettings(string ConfigString)
         {
-            throw new Exception("The method or operation is not implemented.");
+            // Reads what SetSettings reads, without touching the display; a PORT that does not
+            // parse falls back to 888 there, so only the sizes and brightness can fail.
+            try
+            {
+                XmlSettingsDictionary settings = new XmlSettingsDictionary(ConfigString);
+                int.Parse(settings["WIDTH"]);
+                int.Parse(settings["HEIGHT"]);
+                int.Parse(settings["Bright"]);
+                return true;
+            }
+            catch
+            {
+                return false;
+            }
         }
 
         bool _Running = false;

@@ -188,7 +188,17 @@ namespace DriverCore
 
         public bool TestSettings(string ConfigString)
         {
-            throw new Exception("The method or operation is not implemented.");
+            // Reads the port as SetSettings does, without touching the display.
+            try
+            {
+                XmlSettingsDictionary config = new XmlSettingsDictionary(ConfigString);
+                uint.Parse(config["PORT"], System.Globalization.NumberStyles.AllowHexSpecifier);
+                return true;
+            }
+            catch
+            {
+                return false;
+            }
         }
 
         /// <summary>
