@@ -102,6 +102,29 @@ namespace Tests
         }
 
         [Fact]
+        public void ActivatedSessionIsShownAtOnceAndHoldsItsChunk()
+        {
+            // Each session sends one frame and is shown with it (a new session takes the panel).
+            int display = VirtualDisplayItem().DisplayID;
+            byte[] lit = Enumerable.Repeat((byte)0xFF, 240 * 64).ToArray(), striped = lit.Select((b, i) => (byte)(i % 2 * 0xFF)).ToArray();
+            int first = _Client.CreateSession(display, "activated one");
+            _Client.SendFrame(first, eImageFormat.Mono_1_bit, false, 240, 64, ePriority.Normal, lit, true);
+            Wait.Until(() => _Server.Display.LastFrame.SequenceEqual(lit), "the first session's frame");
+            int second = _Client.CreateSession(display, "activated two");
+            _Client.SendFrame(second, eImageFormat.Mono_1_bit, false, 240, 64, ePriority.Normal, striped, true);
+            Wait.Until(() => _Server.Display.LastFrame.SequenceEqual(striped), "the second session's frame");
+
+            _Client.SetActiveSession(first);
+            System.Diagnostics.Stopwatch held = System.Diagnostics.Stopwatch.StartNew();
+            Wait.Until(() => _Server.Display.LastFrame.SequenceEqual(lit), "the activated session's frame", 2);
+            // Rotation goes on to the second session once the first has had its 15 s.
+            Wait.Until(() => _Server.Display.LastFrame.SequenceEqual(striped), "rotation to the second session", 20);
+            Assert.True(held.Elapsed.TotalSeconds > 14, "held for " + held.Elapsed);
+            _Client.EndSession(first);
+            _Client.EndSession(second);
+        }
+
+        [Fact]
         public void SessionsEndWithTheirConnection()
         {
             DriverCoreClient other = new DriverCoreClient();

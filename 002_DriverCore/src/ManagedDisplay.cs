@@ -73,6 +73,9 @@ namespace DriverCore
 
         //Object references
         Session _CurrentSession;
+        // The session whose frame, backlight and contrast the panel shows; _CurrentSession can be
+        // changed before the worker shows it (SetActiveSession, AddSession, RemoveSession).
+        Session _Shown;
         Thread t;
 
         public virtual void DoLogo ()
@@ -277,6 +280,7 @@ namespace DriverCore
                         ResetContrast();
                         SendFrame(DoScreenSaver());
                         LastScreenSaverFrame = DateTime.Now;
+                        _Shown = null;
                     }
                     //Wait 1s or till we see a session
                     WaitHandle.WaitAny(_WaitHandles, 1000, true);
@@ -284,17 +288,18 @@ namespace DriverCore
                 }
 
                 //Should we reset the screen?
-                if (current != _CurrentSession)
+                if (current != _Shown)
                 {
                     Console.WriteLine("Activating {0} for {1}", current.SessionName, current.Display.Description);
-                    if (_CurrentSession != null)
-                        _CurrentSession.LastDisplay = DateTime.Now;
+                    if (_Shown != null)
+                        _Shown.LastDisplay = DateTime.Now;
                     // Restarts the chunk clock that SelectSession uses for rotation.
                     current.FirstDisplay = DateTime.Now;
                     DisplaySessionFrame (current);
                     DisplaySessionBacklight(current);
                     DisplaySessionContrast (current);
                     _CurrentSession = current;
+                    _Shown = current;
                 }
                 else
                 {
@@ -356,8 +361,8 @@ namespace DriverCore
             {
                 if (s.ID == SessionId)
                 {
-                    // Sets the session only as the preferred one; the next SelectSession pass can
-                    // still replace it by priority.
+                    // Sets the session as the preferred one, which the worker then shows; the next
+                    // SelectSession pass can still replace it by priority.
                     _CurrentSession = s;
                     _CurrentSession.FirstDisplay = DateTime.Now;
                     return true;
