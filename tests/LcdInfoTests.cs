@@ -57,14 +57,19 @@ namespace Tests
         }
 
         /// <summary>
-        /// Waits for every applet's session (clock, CPU, Media Center, three weather screens): a
-        /// session created later would take the display.
+        /// Waits for every applet's session (clock, CPU, Media Center, three weather screens), none
+        /// of them one of <paramref name="gone"/>, to stay up: a session created later would take
+        /// the display.
         /// </summary>
-        public static void AllSessionsUp()
+        public static void AllSessionsUp(params int[] gone)
         {
             DriverCoreClient client = new DriverCoreClient();
             client.Connect();
-            Wait.Until(() => client.ListSessions(0xFFFF).Count() == 6, "the six sessions", 20);
+            Wait.Steady(() =>
+            {
+                int[] now = client.ListSessions(0xFFFF).Items.Select(s => (int)s.SessionID).ToArray();
+                return now.Length == 6 && !now.Intersect(gone).Any();
+            }, "the six sessions");
             client.Dispose();
         }
 
@@ -290,16 +295,14 @@ namespace Tests
             LcdInfoProcess.AllSessionsUp();
         }
 
-        /// <summary>Waits until each weather screen has one session, and keeps it for 3 s.</summary>
+        /// <summary>Waits until each weather screen has one session, and keeps it.</summary>
         void OneSessionPerWeatherScreen(int screens)
         {
-            Stopwatch held = new Stopwatch();
-            Wait.Until(() =>
+            Wait.Steady(() =>
             {
                 string[] names = Sessions().Select(s => s.SessionName).Where(n => n.StartsWith("Weather")).ToArray();
-                if (names.Length == screens && names.Distinct().Count() == screens) held.Start(); else held.Reset();
-                return held.Elapsed.TotalSeconds >= 3;
-            }, screens + " weather screens with one session each", 30);
+                return names.Length == screens && names.Distinct().Count() == screens;
+            }, screens + " weather screens with one session each");
         }
 
         [Fact]
@@ -327,9 +330,10 @@ namespace Tests
             }
             finally
             {
+                int[] off = Sessions().Select(s => (int)s.SessionID).ToArray();
                 _LcdInfo.Plugins.SetAppletState("Digital Clock", true);
-                // Every applet starts again with a new session.
-                Wait.Until(() => Sessions().Count(s => !before.Contains(s.SessionID)) >= 6, "the applets to start again", 30);
+                // Every applet starts again with a new session, once those from before have ended.
+                LcdInfoProcess.AllSessionsUp(before.Concat(off).ToArray());
             }
         }
     }

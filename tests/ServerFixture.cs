@@ -90,6 +90,17 @@ namespace Tests
             }
         }
 
+        /// <summary>Until the condition has held for 3 s on end.</summary>
+        public static void Steady(Func<bool> condition, string what, int seconds = 30)
+        {
+            Stopwatch held = new Stopwatch();
+            Until(() =>
+            {
+                if (condition()) held.Start(); else held.Reset();
+                return held.Elapsed.TotalSeconds >= 3;
+            }, what, seconds);
+        }
+
         /// <summary>A program of this build (bin/NAME/NAME.exe), started with mono.</summary>
         public static Process StartProgram(string name, string arguments = "")
         {

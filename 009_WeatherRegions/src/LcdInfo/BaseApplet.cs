@@ -38,7 +38,6 @@ namespace LcdInfo
 		private void MainThread()
 		{
 			System.Threading.Thread.Sleep(100);
-			_Running = true;
 			try
 			{
 				this.MainLoop();
@@ -53,6 +52,8 @@ namespace LcdInfo
 		System.Threading.Thread _Thread;
 		public void Run()
 		{
+			// Running is set before the thread starts, so a Stop during its first 100 ms is kept.
+			_Running = true;
 			_Thread = new System.Threading.Thread(new System.Threading.ThreadStart(MainThread));
 			_Thread.Name = "Applet Thread";
 			_Thread.Start();
