@@ -32,12 +32,19 @@ public class CpuLoad : BaseApplet
 	protected override void MainLoop()
 	{
 		this.InitSession();
-		while (Running)
+		try
 		{
-			this.SendFrame();
-			Thread.Sleep(1000);
+			while (Running)
+			{
+				this.SendFrame();
+				Thread.Sleep(1000);
+			}
 		}
-		sess.End();
+		finally
+		{
+			// Also when Stop aborts the thread, so that the session does not outlive the applet.
+			sess.End();
+		}
 	}
 
 	/// <summary>

@@ -35,13 +35,20 @@ namespace LcdInfo
 		protected override void MainLoop()
 		{
 			this.InitSession();
-			while (Running)
+			try
 			{
+				while (Running)
+				{
 
-				this.SendFrame();
-				System.Threading.Thread.Sleep(500);
+					this.SendFrame();
+					System.Threading.Thread.Sleep(500);
+				}
 			}
-			sess.End();
+			finally
+			{
+				// Also when Stop aborts the thread, so that the session does not outlive the applet.
+				sess.End();
+			}
 		}
 
 		DateTime StartFade;

@@ -28,31 +28,34 @@ namespace LcdInfo {
 
             InitSession();
 
-            while (Running) {
-                try {
-                    // Pumps pending Windows messages before a tick so media state events and
-                    // timers are handled first.
-                    System.Windows.Forms.Application.DoEvents();
-                    System.Windows.Forms.Application.DoEvents();
-                    System.Windows.Forms.Application.DoEvents();
+            try {
+                while (Running) {
+                    try {
+                        // Pumps pending Windows messages before a tick so media state events and
+                        // timers are handled first.
+                        System.Windows.Forms.Application.DoEvents();
+                        System.Windows.Forms.Application.DoEvents();
+                        System.Windows.Forms.Application.DoEvents();
 
-                    // No layout is active until the manager selects one; ticking without it is
-                    // skipped.
-                    if (_LayoutManager.Layout != null) {
-                        _LayoutManager.OnTick();
+                        // No layout is active until the manager selects one; ticking without it is
+                        // skipped.
+                        if (_LayoutManager.Layout != null) {
+                            _LayoutManager.OnTick();
+                        }
+
+                        System.Windows.Forms.Application.DoEvents();
+
+                        System.Threading.Thread.Sleep(_LayoutManager.RefreshInterval);
+                    } catch (Exception e) {
+                        log.Info("Error",e);
+                        System.Threading.Thread.Sleep(500);
                     }
-
-                    System.Windows.Forms.Application.DoEvents();
-
-                    System.Threading.Thread.Sleep(_LayoutManager.RefreshInterval);
-                } catch (Exception e) {
-                    log.Info("Error",e);
-                    System.Threading.Thread.Sleep(500);
                 }
+            } finally {
+                // The session is ended only after Running turns false, or when Stop aborts the
+                // thread, so that it does not outlive the applet.
+                sess.End();
             }
-
-            // The session is ended only after Running turns false.
-            sess.End();
         }
 
         void SendFrame() {

@@ -46,28 +46,33 @@ namespace LcdInfo
         {
             // To avoid killing the weather site the main thread is the time handler.
             DateTime t = DateTime.Now;
-            InitSession();
-
-            while (Running)
+            try
             {
-                // A refresh happens only once more than 5 minutes have passed, so the first one
-                // comes about 5 minutes after start. Checking every 100 ms lets Running being
-                // cleared end the loop within about 0.1 s.
-                if (DateTime.Now.Subtract(t).TotalMinutes > 5)
-                {
-                    // Fetch new Weather Data
-                    log.Info("Updating Weather");
-                    WeatherReports.Instance.Update();
-                    t = DateTime.Now;
-                }
-                Thread.Sleep(100);
-            }
+                InitSession();
 
-            // Kill all the sessions;  
-            WeatherReports.Instance.OnListChanged -= Instance_OnListChanged;
-            lock (_Clients)
-                DestroySessions();
-            
+                while (Running)
+                {
+                    // A refresh happens only once more than 5 minutes have passed, so the first one
+                    // comes about 5 minutes after start. Checking every 100 ms lets Running being
+                    // cleared end the loop within about 0.1 s.
+                    if (DateTime.Now.Subtract(t).TotalMinutes > 5)
+                    {
+                        // Fetch new Weather Data
+                        log.Info("Updating Weather");
+                        WeatherReports.Instance.Update();
+                        t = DateTime.Now;
+                    }
+                    Thread.Sleep(100);
+                }
+            }
+            finally
+            {
+                // Kill all the sessions, also when Stop aborts the thread (for one that started
+                // while the screens were being made).
+                WeatherReports.Instance.OnListChanged -= Instance_OnListChanged;
+                lock (_Clients)
+                    DestroySessions();
+            }
         }
 
         private void DestroySessions()

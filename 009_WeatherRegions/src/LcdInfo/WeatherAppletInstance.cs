@@ -51,24 +51,30 @@ namespace LcdInfo
             int Count = 0;
             InitSession();
 
-            while (Running)
+            try
             {
-                // The loop sleeps for 1 s, so OnTick runs about every 10 s. Layout is checked for
-                // null because InitSession can fail partway through.
-                if (Count % 10 == 0)
-                {                  
-                   if(_LayoutManager.Layout!=null) {
-                  _LayoutManager.OnTick();
+                while (Running)
+                {
+                    // The loop sleeps for 1 s, so OnTick runs about every 10 s. Layout is checked for
+                    // null because InitSession can fail partway through.
+                    if (Count % 10 == 0)
+                    {                  
+                       if(_LayoutManager.Layout!=null) {
+                      _LayoutManager.OnTick();
+                    }
+                    }
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(1000);
+                    Count++;
                 }
-                }
-                Application.DoEvents();
-                System.Threading.Thread.Sleep(1000);
-                Count++;
             }
-
-        // The session is ended only after Running is cleared, so the panel is released when this
-        // thread leaves its loop.
-        sess.End();
+            finally
+            {
+                // The session is ended only after Running is cleared, or when Stop aborts the
+                // thread (its one-second wait can end while this loop sleeps), so the panel is
+                // released when this thread leaves its loop.
+                sess.End();
+            }
         }
 
         protected override void InitSession()
