@@ -276,8 +276,14 @@ namespace Tests
             Assert.True(_LcdInfo.Weather.AddLocation(london.ID));
             try
             {
-                OneSessionPerWeatherScreen(5);
-                _LcdInfo.Plugins.SetAppletState("Digital Clock", true);
+                try
+                {
+                    OneSessionPerWeatherScreen(5);
+                }
+                finally
+                {
+                    _LcdInfo.Plugins.SetAppletState("Digital Clock", true);
+                }
                 OneSessionPerWeatherScreen(5);
                 Assert.False(_LcdInfo.Weather.AddLocation(london.ID));
                 Assert.Contains("UKXX0085", File.ReadAllText(Path.Combine(LcdInfoProcess.WeatherFolder, "Locations.cfg")));
@@ -287,7 +293,6 @@ namespace Tests
             }
             finally
             {
-                _LcdInfo.Plugins.SetAppletState("Digital Clock", true);
                 Assert.True(_LcdInfo.Weather.RemoveLocation(london.ID));
             }
             Wait.Until(() => !Sessions().Any(s => s.SessionName.Contains("London")), "London's screens to go", 20);
