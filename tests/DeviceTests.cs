@@ -76,7 +76,7 @@ namespace Tests
             return () => { try { return File.ReadAllBytes(path); } catch (IOException) { return null; } };
         }
 
-        static string Settings(params string[] pairs)
+        internal static string Settings(params string[] pairs)
         {
             string items = "";
             for (int i = 0; i < pairs.Length; i += 2)

@@ -231,15 +231,33 @@ namespace Tests
         [Fact]
         public void MediaCenterFollowsTheNavigation()
         {
-            using (Alone("Media Center"))
+            // The N3900 at its default 256x64: no Media Center layouts of that size ship.
+            DriverListItem n3900 = _Client.ListDrivers().Cast<DriverListItem>().Single(d => d.ShortDescription == "Noritake 3900 series display");
+            int driver = _Client.AddDriver(n3900.DriverID).DriverID;
+            try
             {
-                // The "windows" layout: the time in large digits across the top.
-                Assert.True(DarkIn(Frame, 60, 0, 240, 16) > 20);
+                Assert.True(_Client.DriverSetSettings(driver, DeviceTests.Settings("PORT", "378", "WIDTH", "256", "HEIGHT", "64", "Bright", "1")));
+                DeviceListItem display = null;
+                Wait.Until(() => (display = _Client.ListDevices().Cast<DeviceListItem>().SingleOrDefault(d => d.Description == "N3900 Driver")) != null, "the N3900", 20);
+                Wait.Steady(() => _Client.ListSessions(display.DisplayID).Items.Length == 2, "the clock and CPU sessions on the N3900");
+                Assert.DoesNotContain(_Client.ListSessions(display.DisplayID).Items, s => s.SessionName == "Media Center");
 
-                File.AppendAllText(LcdInfoProcess.MediaStateFile, "navigation=NavigationStateTV\n");
-                Wait.Until(() => DarkIn(Frame, 60, 0, 240, 16) == 0, "the TV layout's small title");
-                Assert.True(DarkIn(Frame, 0, 0, 60, 16) > 0);
+                using (Alone("Media Center"))
+                {
+                    // The "windows" layout: the time in large digits across the top.
+                    Assert.True(DarkIn(Frame, 60, 0, 240, 16) > 20);
+
+                    File.AppendAllText(LcdInfoProcess.MediaStateFile, "navigation=NavigationStateTV\n");
+                    Wait.Until(() => DarkIn(Frame, 60, 0, 240, 16) == 0, "the TV layout's small title");
+                    Assert.True(DarkIn(Frame, 0, 0, 60, 16) > 0);
+                }
             }
+            finally
+            {
+                Assert.True(_Client.RemoveDriver(driver));
+            }
+            // LcdInfo runs on: its six sessions on the VirtualDisplay stay up.
+            LcdInfoProcess.AllSessionsUp();
         }
 
         [Fact]

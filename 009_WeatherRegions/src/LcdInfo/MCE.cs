@@ -26,6 +26,16 @@ namespace LcdInfo {
 
         protected override void MainLoop() {
 
+            // As the weather applet does, a panel with no Media Center layouts of its size gets no
+            // session and no layout manager.
+            Display panel = new Display();
+            panel.AppName = "mce";
+            panel.Size = new Size(_dev.Width, _dev.Height);
+            if (!System.IO.Directory.Exists(panel.ResourceFolder)) {
+                log.Info("No Media Center layouts in " + panel.ResourceFolder);
+                return;
+            }
+
             InitSession();
 
             try {
