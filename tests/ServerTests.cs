@@ -136,6 +136,32 @@ namespace Tests
         }
 
         [Fact]
+        public void SessionsAreListedWhileOtherClientsCreateAndEndThem()
+        {
+            int display = VirtualDisplayItem().DisplayID;
+            bool churning = true;
+            System.Threading.Thread[] churners = Enumerable.Range(0, 4).Select(i => new System.Threading.Thread(() =>
+            {
+                DriverCoreClient other = new DriverCoreClient();
+                Assert.True(other.Connect());
+                while (churning) other.EndSession(other.CreateSession(display, "churn"));
+                other.Dispose();
+            })).ToArray();
+            foreach (System.Threading.Thread churner in churners) churner.Start();
+            try
+            {
+                // An unanswered list times out.
+                System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+                while (clock.Elapsed.TotalSeconds < 5) _Client.ListSessions(0xFFFF);
+            }
+            finally
+            {
+                churning = false;
+                foreach (System.Threading.Thread churner in churners) churner.Join();
+            }
+        }
+
+        [Fact]
         public void FrameForAnUnknownSessionIsRefused()
         {
             int refused = -1;

@@ -98,6 +98,9 @@ namespace DriverCore
         {
             string sskey = "D:" + displayKey + "S:" + sessionName;
             _SessionSettingsList[sskey].Enabled = enable;
+            // Under the lock that adds and removes sessions: another client's change during the loop
+            // would end it with an exception.
+            lock (_SessionList)
             foreach (Session ss in _SessionList.Values)
             {
                 if (ss.Display.DisplayKey == displayKey && ss.SessionName == sessionName)
@@ -246,6 +249,8 @@ namespace DriverCore
             List<SessionListSessionData> sessionList = new List<SessionListSessionData>();
             int displayID = (int)input.Data[0] << 8 | (int)input.Data[1];
             int packetSize = 2;
+            // Under the lock, as above: the list would otherwise go unanswered.
+            lock (_SessionList)
             foreach (Session ss in _SessionList.Values)
             {
                 if (ss.Display.ID == displayID || displayID == 0xFFFF)
@@ -290,7 +295,8 @@ namespace DriverCore
 
         public static void RemoveSession(Session session)
         {
-            _SessionList.Remove(session.ID);
+            lock (_SessionList)
+                _SessionList.Remove(session.ID);
         }
 
         private static void HandleCreateSession(GXPacket input, GXProtocol handler)
