@@ -137,6 +137,9 @@ namespace Tests
             {
                 foreach (SessionListItem session in _Tests.Sessions())
                     _Tests._Client.SetSessionOptions(session.SessionID, true, false);
+                // The server answers a connection's requests in order: once the list is answered,
+                // the options are set, and cannot land after the next test's.
+                _Tests.Sessions();
             }
         }
 
