@@ -150,7 +150,8 @@ namespace Tests
             foreach (System.Threading.Thread churner in churners) churner.Start();
             try
             {
-                // An unanswered list times out.
+                // An unanswered list times out. The display's worker waits on the changing sessions'
+                // signals meanwhile.
                 System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
                 while (clock.Elapsed.TotalSeconds < 5) _Client.ListSessions(0xFFFF);
             }

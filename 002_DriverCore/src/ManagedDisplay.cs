@@ -28,12 +28,14 @@ namespace DriverCore
         {
             lock (this)
             {
-                _WaitHandles = new WaitHandle[_Sessions.Count + 1];
-                _WaitHandles[0] = _WakeUpPulse;
+                // Filled before it is handed over: the worker's idle wait reads it without the lock.
+                WaitHandle[] handles = new WaitHandle[_Sessions.Count + 1];
+                handles[0] = _WakeUpPulse;
                 for (int i = 0; i < _Sessions.Count; i++)
                 {
-                    _WaitHandles[i + 1] = _Sessions[i].Signal;
+                    handles[i + 1] = _Sessions[i].Signal;
                 }
+                _WaitHandles = handles;
                 // Wakes the worker so it rebuilds its selection with the new session list.
                 _WakeUpPulse.Set();
             }
