@@ -140,11 +140,16 @@ namespace Tests
         {
             int display = VirtualDisplayItem().DisplayID;
             bool churning = true;
+            Exception failed = null;
             System.Threading.Thread[] churners = Enumerable.Range(0, 4).Select(i => new System.Threading.Thread(() =>
             {
                 DriverCoreClient other = new DriverCoreClient();
-                Assert.True(other.Connect());
-                while (churning) other.EndSession(other.CreateSession(display, "churn"));
+                try
+                {
+                    other.Connect();
+                    while (churning) other.EndSession(other.CreateSession(display, "churn"));
+                }
+                catch (Exception e) { failed = e; }
                 other.Dispose();
             })).ToArray();
             foreach (System.Threading.Thread churner in churners) churner.Start();
@@ -160,6 +165,7 @@ namespace Tests
                 churning = false;
                 foreach (System.Threading.Thread churner in churners) churner.Join();
             }
+            Assert.Null(failed);
         }
 
         [Fact]
