@@ -11,6 +11,8 @@ namespace Tests
         class SampleForm : Form
         {
             private Button okButton = new Button();
+            // A control that is made later: Localize passes it by.
+            private Label laterLabel = null;
 
             public SampleForm()
             {

@@ -148,6 +148,19 @@ namespace Tests
         }
 
         [Fact]
+        public void SequenceWithoutDurationsShowsARegionATick()
+        {
+            Layout layout = null;
+            // A tick that never ends would hang the test: it runs on a thread of its own.
+            Assert.True(System.Threading.Tasks.Task.Run(() => layout = Show("<layout><sequence x='0' y='0' width='4' height='4'>" +
+                "<image src='black.png'/><image src='white.png'/></sequence></layout>")).Wait(5000));
+            bool dark = Dark(layout.Buffer, 1, 1);
+            Thread.Sleep(20);
+            _Manager.OnTick();
+            Assert.NotEqual(dark, Dark(layout.Buffer, 1, 1));
+        }
+
+        [Fact]
         public void OnTickHandsTheDisplayOnlyChangedBuffers()
         {
             _Manager.RegionMap.Add("counter", typeof(CounterRegion));

@@ -35,6 +35,52 @@ namespace Tests
             Assert.True(reader.Disconnected);
         }
 
+        static GXPacket Checksummed(bool header)
+        {
+            return new GXPacket { EndPoint = 0x4C43, Command = 0x5343, TransactionID = 7, Data = new byte[] { 1, 2, 3 }, WantHeaderCRC = header, WantDataCRC = true };
+        }
+
+        [Fact]
+        public void ChecksummedPacketsReadBackAndCorruptionIsRefused()
+        {
+            GXPacketSerializer serializer = new GXPacketSerializer();
+            Assert.Equal(new byte[] { 1, 2, 3 }, serializer.Deserialize(serializer.Serialize(Checksummed(false))).Data);
+            byte[] wire = serializer.Serialize(Checksummed(true));
+            GXPacket read = serializer.Deserialize(wire);
+            Assert.Equal(new byte[] { 1, 2, 3 }, read.Data);
+            Assert.Equal((ushort)7, read.TransactionID);
+
+            // Byte 2 is the endpoint's first; the payload ends two bytes before the packet does.
+            foreach (int corrupt in new[] { 2, wire.Length - 3 })
+            {
+                byte[] bad = (byte[])wire.Clone();
+                bad[corrupt] ^= 1;
+                Assert.Throws<GXDeserialisationException>(() => serializer.Deserialize(bad));
+            }
+        }
+
+        [Fact]
+        public void ProtocolManagerDropsARejectedFrameAndReadsOn()
+        {
+            byte[] bad = new GXPacketSerializer().Serialize(Checksummed(true));
+            bad[2] ^= 1;
+            MemoryStream wire = new MemoryStream();
+            SlipStream slip = new SlipStream(wire);
+            slip.Write(bad, 0, bad.Length);
+            slip.Flush();
+            new GXProtocol(wire).WritePacket(Checksummed(true));
+            wire.Position = 0;
+
+            GXPacket received = null;
+            bool ended = false;
+            GxProtocolManager manager = new GxProtocolManager(wire);
+            manager.OnReceive += (packet, m) => received = packet;
+            manager.OnDisconnect += (sender, e) => ended = true;
+            manager.Start();
+            Wait.Until(() => ended, "the reader to reach the end of the stream");
+            Assert.Equal(new byte[] { 1, 2, 3 }, received.Data);
+        }
+
         [Fact]
         public void CreateSessionRequestCarriesDisplayAndName()
         {
@@ -45,6 +91,35 @@ namespace Tests
             Assert.Equal((ushort)0xDC02, packet.EndPoint);
             Assert.Equal((ushort)0x0001, packet.Command);
             Assert.Equal(new byte[] { 0x01, 0x03, 0x00, 0x02, (byte)'a', (byte)'b' }, packet.Data);
+        }
+
+        [Fact]
+        public void ConfigDataRequestsCarryIdLengthAndSettingsOnly()
+        {
+            var set = new LibDriverCoreClient.Messages.Requests.Configuration.SetConfigData(0x0105, "ab");
+            set.PrepareData();
+            Assert.Equal(new byte[] { 0x01, 0x05, 0x00, 0x02, (byte)'a', (byte)'b' }, set.Data);
+            Assert.Equal(6u, set.DataLength);
+            var test = new LibDriverCoreClient.Messages.Requests.Configuration.TestConfigData(0x0105);
+            test.PrepareData();
+            Assert.Equal(new byte[] { 0x01, 0x05, 0x00, 0x00 }, test.Data);
+        }
+
+        [Fact]
+        public void LoginWhosePendingRequestIsCancelledFails()
+        {
+            // A server that accepts and never answers.
+            var silent = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            silent.Start();
+            var client = new LibDriverCoreClient.DriverCoreClient();
+            var handler = (LibDriverCoreClient.ClientProtocolHandler)typeof(LibDriverCoreClient.DriverCoreClient)
+                .GetField("handler", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(client);
+            Assert.True(handler.Run("127.0.0.1", ((System.Net.IPEndPoint)silent.LocalEndpoint).Port));
+            var login = System.Threading.Tasks.Task.Run(() => client.Login("Testing"));
+            while (!login.Wait(100)) client.CancelAllPendingRequests();
+            Assert.False(login.Result);
+            client.Dispose();
+            silent.Stop();
         }
     }
 

@@ -213,11 +213,13 @@ namespace LibGX2
             {
                 if (data.Length >= 1)
                 {
+                    // The header checksum follows the header fields; the data checksum trails
+                    // the payload.
                     if ((data[1] & HeaderChecksumBit) == HeaderChecksumBit)
                     {
                         if (data.Length >= CurrentIndex + 2)
                         {
-                            Result.DataChecksum = BitTools.ArrayToUInt16(data, CurrentIndex);
+                            Result.HeaderChecksum = BitTools.ArrayToUInt16(data, CurrentIndex);
                             CurrentIndex = CurrentIndex + 2;
                         }
                         else
@@ -225,7 +227,7 @@ namespace LibGX2
                             return null;
                         }
                     }
-                    if ((data[1] & HeaderChecksumBit) == HeaderChecksumBit)
+                    if ((data[1] & DataChecksumBit) == DataChecksumBit)
                     {
                         DataChecksumSize = 2;
                     }
@@ -239,8 +241,7 @@ namespace LibGX2
             int CalcdHeaderChecksum;
             int CalcdDataChecksum;
 
-            // HeaderChecksum has not been assigned from the buffer yet at this point, so this
-            // check depends on how the GXPacket constructor initialises it.
+            // The header checksum covers every byte before it.
             if (Result.HeaderChecksum != null)
             {
                 CalcdHeaderChecksum = CalcCrc(data, 0, CurrentIndex - 2);
@@ -252,12 +253,11 @@ namespace LibGX2
 
             if ((data[0] & ContinueBit) == ContinueBit)
             {
-                if ((data[1] & HeaderChecksumBit) == HeaderChecksumBit)
+                if ((data[1] & DataChecksumBit) == DataChecksumBit)
                 {
                     if (data.Length >= CurrentIndex + 2)
                     {
-                        Result.HeaderChecksum = BitTools.ArrayToUInt16(data, CurrentIndex);
-                        CurrentIndex = CurrentIndex + 2;
+                        Result.DataChecksum = BitTools.ArrayToUInt16(data, data.Length - 2);
                     }
                     else
                     {

@@ -65,6 +65,7 @@ namespace LibGX2
             uint key = (UInt32)(((UInt32)endPoint << 16) | command);
 
             // Extra handlers for the same key are combined into a multicast delegate.
+            lock (_Subscriptions)
             if (_Subscriptions.ContainsKey(key))
             {
                 _Subscriptions[key] += handler;
@@ -85,6 +86,7 @@ namespace LibGX2
             {
                 uint key = (UInt32)(packet.EndPoint.Value << 16 | packet.Command.Value);
 
+                lock (_Subscriptions)
                 if (_Subscriptions.ContainsKey(key))
                 {
                     _Subscriptions[key](packet, this);
@@ -104,7 +106,17 @@ namespace LibGX2
             // _Running is volatile so that Stop on another thread is seen here.
             while (_Running && !_Protocol.Disconnected)
             {
-                GXPacket packet = _Protocol.ReadPacket();
+                GXPacket packet;
+                try
+                {
+                    packet = _Protocol.ReadPacket();
+                }
+                catch (GXDeserialisationException)
+                {
+                    // A frame too long or rejected by the serializer is dropped; an overlong one
+                    // has marked the link as dropped.
+                    continue;
+                }
                 if(packet != null)
                 {
                     if(!CheckSubScription(packet))

@@ -26,9 +26,8 @@ namespace LayoutEngine
 		}
 		public TimelineSegment CurrentSegment
 		{
-			// Throws when there are no segments; the null checks in Start and OnTick never catch
-			// that case.
-			get { return segments[currentIndex];  }
+			// Null when there are no segments, which Start and OnTick check for.
+			get { return currentIndex < segments.Count ? segments[currentIndex] : null;  }
 		}
 		public int CurrentIndex 
 		{
@@ -67,11 +66,13 @@ namespace LayoutEngine
 			if (CurrentSegment == null)
 				return;
 
+			DateTime now = DateTime.Now;
 			if (CurrentSegment.StartTime == DateTime.MaxValue)
 				CurrentSegment.Start();
 			// A loop, so several short segments that passed within one tick are all skipped over,
-			// and each one raises its event.
-			while (CurrentSegment.Elapsed)
+			// and each one raises its event. A segment started in this tick waits for the next one,
+			// so a segment with no duration is shown for one tick.
+			while (CurrentSegment.Elapsed && CurrentSegment.StartTime < now)
 			{
 				// Count the completed iteration
 				CurrentSegment.Count++;

@@ -19,13 +19,13 @@ namespace DriverCore
 		{
 			this._ID = (UInt16)((stream[index] << 8) | stream[index + 1]);
 			// Layout is a two-byte ID, a two-byte description length, the UTF-8 description, then
-			// width, height and bpp.
+			// the display type byte, width, height and bpp.
 			int DesStringLength = (stream[index + 2] << 8) | stream[index + 3];
 
 			this._Description = Encoding.UTF8.GetString(stream, index + 4, DesStringLength);
 
-			// Width is read from one byte past the description's end; with a five-byte description
-			// at index 0, width comes from bytes 10–11.
+			// Width follows the type byte, which is skipped; with a five-byte description at index 0,
+			// width comes from bytes 10–11.
 			this._Width =  (stream[5 + index + DesStringLength] << 8) | stream[6 + index + DesStringLength];
 			this._Height = (stream[7 + index + DesStringLength] << 8) | stream[8 + index + DesStringLength];
 			this._DisplayBPP = (DisplayBPP)stream[9 + index + DesStringLength];

@@ -102,6 +102,7 @@ using log4net;
 			}
 			catch
 			{
+				_client.Close();
 				return false;
 			}
 			return true;

@@ -11,8 +11,8 @@ namespace LibDriverCoreClient
         public event InvalidSessionDelegate OnInvalidSessionID;
 
         /// <summary>
-        /// This flag is set only by Connect succeeding and does not follow the socket, so Devices
-        /// can still query after the link drops.
+        /// This flag is set by Connect succeeding and cleared by Disconnect; it does not follow the
+        /// socket, so Devices can still query after the link drops.
         /// </summary>
         private bool _IsConnected;
 
@@ -75,6 +75,7 @@ namespace LibDriverCoreClient
         {
             if (dcc.IsConnected)
                 dcc.Dispose();
+            _IsConnected = false;
         }
 
         /// <summary>

@@ -89,7 +89,8 @@ namespace LibDriverCoreClient
             UInt16 transactionId;
             DrivercoreCallBack callback;
             GXPacket response;
-            lock (this)
+            callback = new DrivercoreCallBack(_Timeout);
+            lock (_WaitList)
             {
                 do
                 {
@@ -98,15 +99,14 @@ namespace LibDriverCoreClient
                     // _WaitList.
                     transactionId = (UInt16)(_rnd.Next() & 0xFFFF);
                 } while (_WaitList.ContainsKey(transactionId));
+
+                // The callback is registered under the same lock, before the packet goes out, so
+                // a reply that arrives at once still finds its entry.
+                _WaitList.Add(transactionId, callback);
             }
 
          
             message.TransactionID = transactionId;
-            callback = new DrivercoreCallBack(_Timeout);
-            
-            // The callback is registered before the packet goes out, so a reply that arrives at
-            // once still finds its entry.
-            lock (_WaitList) _WaitList.Add(transactionId, callback);
 
             try
             {
@@ -121,6 +121,14 @@ namespace LibDriverCoreClient
             {
                 return null;
 
+            }
+            finally
+            {
+                // A failed send or a timeout leaves no entry behind (a reply has removed it
+                // already, and the id may be another request's by now).
+                lock (_WaitList)
+                    if (_WaitList.ContainsKey(transactionId) && _WaitList[transactionId] == callback)
+                        _WaitList.Remove(transactionId);
             }
         }
  
@@ -197,7 +205,7 @@ namespace LibDriverCoreClient
             GXPacket response = SendSyncMessage (message);
 
             // Login successfull
-            if (response.EndPoint == MessageIDs.EndPoints.Security &&
+            if (response != null && response.EndPoint == MessageIDs.EndPoints.Security &&
                 response.Command == MessageIDs.Security.Responses.LoginOK)
                 return true;
             return false;
@@ -271,13 +279,13 @@ namespace LibDriverCoreClient
         {
             TestConfigData request = new TestConfigData((UInt16)DriverID,Settings);
             GXPacket response = SendSyncMessage(request);
-            return response.Data[0] == 1;
+            return response != null && response.Data[0] == 1;
         }
         public bool DriverSetSettings(Int32 DriverID, String Settings)
         {
             SetConfigData request = new SetConfigData((UInt16)DriverID, Settings);
             GXPacket response = SendSyncMessage(request);
-            return response.Data[0] == 1;
+            return response != null && response.Data[0] == 1;
         }
         public String GetConfigPanel(Int32 DriverID)
         {
@@ -366,7 +374,7 @@ namespace LibDriverCoreClient
             GXPacket message = SendSyncMessage(request);
             // The defaults reply must be exactly 4 bytes: contrast first, then the red, green and
             // blue backlight bytes. Otherwise the contrast falls back to 128.
-            if (message.Command == MessageIDs.Session.Responses.DisplayDefaults && message.Data != null && message.Data.Length == 4)
+            if (message != null && message.Command == MessageIDs.Session.Responses.DisplayDefaults && message.Data != null && message.Data.Length == 4)
                 return message.Data[0];
             return 128;
         }
@@ -375,7 +383,7 @@ namespace LibDriverCoreClient
         {
             GetDisplayDefaults request = new GetDisplayDefaults(displayID);
             GXPacket message = SendSyncMessage(request);
-            if (message.Command == MessageIDs.Session.Responses.DisplayDefaults && message.Data != null && message.Data.Length == 4)
+            if (message != null && message.Command == MessageIDs.Session.Responses.DisplayDefaults && message.Data != null && message.Data.Length == 4)
                 return (message.Data[1] << 16) | (message.Data[2] << 8) | (message.Data[3]);
             // Falls back to 0xFF when the reply is not a 4-byte DisplayDefaults packet.
             return 0xFF;

@@ -22,15 +22,17 @@ namespace LcdStudio.CoreInterfaces
 		public override string ToString()
 		{
 			string pad = "";
-			Bitmap bm = new Bitmap(1,1);
-			Graphics g = Graphics.FromImage(bm);
-			// Spaces are added until the ID plus one more character measures at least 90 pixels in
-			// 8 point Microsoft Sans Serif, so the descriptions line up in a proportional font.
-			while(g.MeasureString(ID + pad + "x",new Font("Microsoft Sans Serif",8.0f)).Width < 90.0f) 
+			using(Bitmap bm = new Bitmap(1,1))
+			using(Graphics g = Graphics.FromImage(bm))
+			using(Font font = new Font("Microsoft Sans Serif",8.0f))
 			{
-				pad += " ";
+				// Spaces are added until the ID plus one more character measures at least 90 pixels in
+				// 8 point Microsoft Sans Serif, so the descriptions line up in a proportional font.
+				while(g.MeasureString(ID + pad + "x",font).Width < 90.0f) 
+				{
+					pad += " ";
+				}
 			}
-			g.Dispose();
 			// The tab after the padding separates the ID column from the description.
 			return ID + pad + "\t" + Description;
 		}

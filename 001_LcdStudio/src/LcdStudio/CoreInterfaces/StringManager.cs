@@ -198,9 +198,10 @@ namespace LcdStudio.CoreInterfaces
 								{
 								}
 							}
-							else 
+							else if(f.GetValue(o) != null) 
 							{
-								// Add an entry to dictionary for this item
+								// Add an entry to dictionary for this item (a control not made yet
+								// has no text to gather)
 								string toBeTranslated = (string)found.GetValue(f.GetValue(o),null);
 								if(toBeTranslated != "")
 									_Dictionary[thisKey] = toBeTranslated;

@@ -18,14 +18,13 @@ namespace LibGX2.Endpoints.FB
         }
 
         /// <summary>
-        /// Only checks the ID; _Frame stays null here, so PrepareData on such an instance sets Data
-        /// to null.
+        /// Checks the ID and takes the packet's data as the frame.
         /// </summary>
         public FP(GXPacket packet)
         {
             packet.CheckID((ushort)eEndpoints.FB, (ushort)eFBCommand.FP);
             packet.Copy(this);
-            
+            _Frame = Data;
         }
 
         /// <summary>

@@ -30,8 +30,7 @@ namespace LibDriverCoreClient.Messages.Requests
         }
 
         /// <summary>
-        /// The payload is always 0xFFFF; the stored _deviceID is not written into it, whatever the
-        /// caller passes.
+        /// The payload is the device id; 0xFFFF lists the sessions of all devices.
         /// </summary>
         public override void PrepareData()
         {

@@ -66,10 +66,10 @@ namespace LibDriverCoreClient.Messages.Responses
                     Offset = (ushort)(message.Data[recordOffset] << 8 | message.Data[recordOffset + 1]);
 
 
-                    // Record layout: session ID, display ID, enabled byte, inverted byte, 2-byte
+                    // Record layout: display ID, session ID, enabled byte, inverted byte, 2-byte
                     // name length, then the UTF-8 name.
-                    SessionID = (ushort)(message.Data[Offset] << 8 | message.Data[Offset + 1]);
-                    DisplayID = (ushort)(message.Data[Offset + 2] << 8 | message.Data[Offset + 3]);
+                    DisplayID = (ushort)(message.Data[Offset] << 8 | message.Data[Offset + 1]);
+                    SessionID = (ushort)(message.Data[Offset + 2] << 8 | message.Data[Offset + 3]);
                     // Only a value of exactly 1 counts as true; any other byte is read as false.
                     Enabled = (message.Data[Offset + 4]==1);
                     Inverted = (message.Data[Offset + 5]==1);
@@ -77,9 +77,7 @@ namespace LibDriverCoreClient.Messages.Responses
 
                     SessionName = System.Text.Encoding.UTF8.GetString(message.Data, Offset + 8, SessionNameLength);
 
-                    // Arguments are passed as (SessionID, DisplayID) while the constructor's
-                    // parameters are named (displayID, sessionID).
-                    ThisItem = new SessionListItem(SessionID, DisplayID, SessionName,Enabled,Inverted);
+                    ThisItem = new SessionListItem(DisplayID, SessionID, SessionName,Enabled,Inverted);
 
                     _list.Add(ThisItem);
                 }

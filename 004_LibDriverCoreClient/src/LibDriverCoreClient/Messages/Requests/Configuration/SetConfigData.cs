@@ -29,6 +29,7 @@ namespace LibDriverCoreClient.Messages.Requests.Configuration
             public SetConfigData(UInt16 driverID)
             {
                 _DriverID = driverID;
+                _Settings = String.Empty;
             }
             public SetConfigData(UInt16 driverID, string settings)
             {
@@ -37,13 +38,12 @@ namespace LibDriverCoreClient.Messages.Requests.Configuration
             }
             /// <summary>
             /// Layout: driver id (2 bytes), UTF-8 settings length (2 bytes), then the settings at
-            /// offset 4. For example "ab" gives an 8-byte payload whose last two bytes stay zero.
+            /// offset 4. For example "ab" gives a 6-byte payload.
             /// </summary>
             public override void PrepareData()
             {
-                // _Settings must be set first; the driverID-only constructor leaves it null.
                 Byte[] settings = System.Text.Encoding.UTF8.GetBytes(_Settings);
-                Byte[] payload = new Byte[6 + settings.Length];
+                Byte[] payload = new Byte[4 + settings.Length];
                 DriverCore.Tools.Int16toArray(_DriverID, payload, 0);
                 DriverCore.Tools.Int16toArray(settings.Length, payload, 2);
                 settings.CopyTo(payload, 4);

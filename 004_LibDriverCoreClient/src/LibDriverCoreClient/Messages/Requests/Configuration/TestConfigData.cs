@@ -30,6 +30,7 @@ namespace LibDriverCoreClient.Messages.Requests.Configuration
             public TestConfigData(UInt16 driverID)
             {
                 _DriverID = driverID;
+                _Settings = String.Empty;
             }
             public TestConfigData(UInt16 driverID, string settings)
             {
@@ -37,15 +38,13 @@ namespace LibDriverCoreClient.Messages.Requests.Configuration
                 _Settings = settings;
             }
             /// <summary>
-            /// Same layout as SetConfigData: id, length, settings from offset 4, and two trailing
-            /// zero bytes. Unlike SetConfigData, DataLength is not set here.
+            /// Same layout as SetConfigData: id, length, settings from offset 4. Unlike
+            /// SetConfigData, DataLength is not set here.
             /// </summary>
             public override void PrepareData()
             {
-                // The driverID-only constructor leaves _Settings null, unlike the default
-                // constructor, which uses an empty string.
                 Byte[] settings = System.Text.Encoding.UTF8.GetBytes(_Settings);
-                Byte[] payload = new Byte[6 + settings.Length];
+                Byte[] payload = new Byte[4 + settings.Length];
                 DriverCore.Tools.Int16toArray(_DriverID, payload, 0);
                 DriverCore.Tools.Int16toArray(settings.Length, payload, 2);
                 settings.CopyTo(payload, 4);
