@@ -94,6 +94,26 @@ namespace Tests
             };
         }
 
+        /// <summary>
+        /// Stops the driver and starts it again: its display comes back and draws; then settings
+        /// that do not parse are refused.
+        /// </summary>
+        Action<int> RestartsAndRefuses(Action<int> before, string screen, string bad)
+        {
+            return id =>
+            {
+                before(id);
+                DriverCore.IDriver driver = DriverCore.DriverManager.GetDriver(id);
+                driver.Stop();
+                Assert.Equal(DriverCore.DriverState.Stopped, driver.State);
+                File.Delete(screen);
+                Assert.True(driver.Start());
+                Assert.Equal(DriverCore.DriverState.Running, driver.State);
+                Wait.Until(() => { byte[] now = FileOf(screen)(); return now != null && now.Any(b => b != 0); }, "a frame after the restart");
+                Assert.False(_Client.DriverSetSettings(id, bad));
+            };
+        }
+
         [Fact]
         public void N3900TakesColumnsOfEightRows()
         {
@@ -104,7 +124,8 @@ namespace Tests
                         if (Lit(x, row * 8 + bit)) expected[i] |= (byte)(0x80 >> bit);
             Drive("Noritake 3900 series display", Settings("PORT", "278", "WIDTH", "128", "HEIGHT", "64", "Bright", "3"),
                 "N3900 Driver", 128, 64, FileOf("n3900.screen"), expected,
-                TestsSettings(Settings("PORT", "3bc", "WIDTH", "256", "HEIGHT", "32", "Bright", "5"), Settings("PORT", "3bc", "WIDTH", "abc", "HEIGHT", "32", "Bright", "5")));
+                RestartsAndRefuses(TestsSettings(Settings("PORT", "3bc", "WIDTH", "256", "HEIGHT", "32", "Bright", "5"), Settings("PORT", "3bc", "WIDTH", "abc", "HEIGHT", "32", "Bright", "5")),
+                    "n3900.screen", Settings("PORT", "278", "WIDTH", "abc", "HEIGHT", "64", "Bright", "3")));
             Assert.Equal("port=278 width=128 height=64 bright=3", File.ReadAllText("n3900.setup").Trim());
         }
 
@@ -117,7 +138,7 @@ namespace Tests
                     for (int bit = 0; bit < 8; bit++)
                         if (Lit(x, page * 8 + bit)) expected[i] |= (byte)(1 << bit);
             Drive("KS0108 based display", Settings("PORT", "278"), "ks0108 Driver", 128, 64, FileOf("ks0108.screen"), expected,
-                TestsSettings(Settings("PORT", "3bc"), Settings("PORT", "3zz")));
+                RestartsAndRefuses(TestsSettings(Settings("PORT", "3bc"), Settings("PORT", "3zz")), "ks0108.screen", Settings("PORT", "3zz")));
             Assert.Equal("port=278", File.ReadAllText("ks0108.setup").Trim());
         }
 
@@ -196,7 +217,8 @@ namespace Tests
                         return null;
                     }
                 };
-                Drive("Matrix Orbital GLK/GLC Display driver", Settings("COM", SerialPanel.Port, "baud", "19200"), "GLK Driver", 240, 64, lastCommand, command);
+                Drive("Matrix Orbital GLK/GLC Display driver", Settings("COM", SerialPanel.Port, "baud", "19200"), "GLK Driver", 240, 64, lastCommand, command,
+                    id => Assert.False(_Client.DriverSetSettings(id, Settings("COM", SerialPanel.Port, "baud", "fast"))));
                 lock (received) Assert.Equal(new byte[] { 0xFE, 0x3A }, received.Take(2).ToArray());
             }
         }

@@ -171,7 +171,7 @@ namespace DriverCore
 
             // See if he driver is running still
             IDriver drv = DriverManager.GetDriver(id);
-            result[0] = 1;
+            result[0] = 0;
             if (drv != null)
             {
                 // Okay its running

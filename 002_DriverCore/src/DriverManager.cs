@@ -87,7 +87,8 @@ namespace DriverCore
                                     DriverManagerItem itm = AddDriver(ci.ID);
 
                                     // Set Configuration data
-                                    if (configuration != null)
+                                    // A single-instance driver listed twice is not added again.
+                                    if (itm != null && configuration != null)
                                     {
                                         IConfigurable configurableDriver = itm.Instance as IConfigurable;
                                         

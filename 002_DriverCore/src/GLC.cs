@@ -160,8 +160,8 @@ namespace DriverCore
         }
 
         /// <summary>
-        /// The panel keys are "COM" and "baud". A bad baud string throws inside the try, which
-        /// clears _HasConfig, but the method still returns true.
+        /// The panel keys are "COM" and "baud". A bad baud string or a port that does not open
+        /// throws inside the try, which clears _HasConfig and returns false.
         /// </summary>
         public bool SetSettings(string ConfigString)
         {
@@ -197,6 +197,7 @@ namespace DriverCore
             catch
            {
                 _HasConfig = false;
+                return false;
            }
 
             return true;

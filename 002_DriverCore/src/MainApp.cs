@@ -25,9 +25,9 @@ namespace DriverCore
             string msg;
             do {
                 msg = Console.ReadLine();
-            } while (msg.ToLower() != "quit");
-            // Runs only after the console loop reads "quit"; a closed input stream makes ReadLine
-            // return null and the loop throws before reaching here.
+            } while (msg != null && msg.ToLower() != "quit");
+            // Runs once the console loop reads "quit" or the input stream ends (ReadLine returns
+            // null).
             stop();
         }
 

@@ -352,6 +352,8 @@ namespace DriverCore
             // Builds the handle array before the thread starts, since WaitAny fails on an empty
             // array.
             ScanWaitHandles();
+            // A display taken out and added again (a driver set up anew) runs again.
+            _Running = true;
             t = new Thread(ManagerThreadFunc);
             t.Name = "Managed Display Thread For Display : " + _ID.ToString();
             t.Start();
@@ -359,6 +361,8 @@ namespace DriverCore
 
         public bool SetActiveSession (int SessionId)
         {
+            // Under the lock that adds and removes sessions, which the worker selects under too.
+            lock (this)
             foreach (Session s in _Sessions)
             {
                 if (s.ID == SessionId)
@@ -457,6 +461,8 @@ namespace DriverCore
                 log.InfoFormat("Removing Session {0}", s.ToString());
                 SessionHandlers.RemoveSession(s);
             }
+            // The ended sessions are not shown again when the display is added back.
+            lock (this) _Sessions.Clear();
         }
 
         public ushort ID

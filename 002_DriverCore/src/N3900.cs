@@ -41,6 +41,8 @@ namespace DriverCore
         public void Stop()
         {
             HardwareManager.RemoveDisplay(this);
+            ShutDown();
+            _Running = false;
         }
 
         public override void Initalize()
@@ -109,7 +111,7 @@ namespace DriverCore
                     return DriverState.NeedsConfiguration;
                 }
 
-                return DriverState.Running;
+                return _Running ? DriverState.Running : DriverState.Stopped;
             }
         }
 
@@ -130,7 +132,13 @@ namespace DriverCore
         {
             if (_Configured)
             {
-                return true;
+                // A stopped driver sets its panel up again and brings its display back.
+                if (!_Running && Initialize() && Setup(ref _Config))
+                {
+                    HardwareManager.AddDisplay(this);
+                    _Running = true;
+                }
+                return _Running;
             }
 
             return false;
@@ -230,6 +238,7 @@ namespace DriverCore
 
                 _Width = Width;
                 _Height = Height;
+                _Bright = bright;
 
                 Setup(ref _Config);
                 
@@ -240,6 +249,7 @@ namespace DriverCore
             }
             catch
             {
+                return false;
             }
 
             return true;

@@ -10,7 +10,7 @@ namespace DriverCore
 
         public static void Initalize()
         {
-            // For now we accept any login as long as its a login command
+            // A login is accepted when it gives the password of the settings
             ServerProtocolHandler.AddHandler(MessageIDs.EndPoints.Security, MessageIDs.Security.Requests.Login, new ProtocolHandlerDelegate(HandleLoginMessage));
             
         }
@@ -20,7 +20,10 @@ namespace DriverCore
             GXPacket loginOkay = new GXPacket();
             loginOkay.TransactionID = input.TransactionID;
             loginOkay.EndPoint = MessageIDs.EndPoints.Security;
-            loginOkay.Command = MessageIDs.Security.Responses.LoginOK;
+            if (Messages.LoginMessage.GetPassword(input) == Properties.Settings.Default.Password)
+                loginOkay.Command = MessageIDs.Security.Responses.LoginOK;
+            else
+                loginOkay.Command = MessageIDs.Security.Responses.UnableToValidateCredentials;
             handler.WritePacket(loginOkay);
         }
     }

@@ -167,6 +167,8 @@ namespace DriverCore
             }
             ushort psid = (ushort)((int)input.Data[0] << 8 | (int)input.Data[1]);
             log.Info("Destroying session " + psid);
+            // Under the lock that adds and removes sessions, as another client may end it too.
+            lock (_SessionList)
             if (_SessionList.ContainsKey(psid))
             {
                 Session ss = _SessionList[psid];
@@ -387,7 +389,11 @@ namespace DriverCore
                     handler.WritePacket(packet);
                 }
             }
-            catch { }
+            catch
+            {
+                // Too little data, or a frame the session could not take: the sender hears of it.
+                FireNotEnoughData(input, handler);
+            }
         }
 
         private static void HandleSendFrame(GXPacket input, GXProtocol handler)
@@ -425,7 +431,11 @@ namespace DriverCore
                     handler.WritePacket(packet);
                 }
             }
-            catch { }
+            catch
+            {
+                // Too little data, or a frame the session could not take: the sender hears of it.
+                FireNotEnoughData(input, handler);
+            }
         }
 
         private static void HandleSetContrast(GXPacket input, GXProtocol handler)

@@ -15,7 +15,7 @@ namespace DriverCore
 
         private List<TcpProtocolHandler> _Clients = new List<TcpProtocolHandler>();
 
-        private volatile bool _Running = true;
+        private volatile bool _Running = false;
         private int _Port = 9984;
 
         public TcpCore()
@@ -50,7 +50,6 @@ namespace DriverCore
             {
                 _Server.Start(40);
                 int clientID = 0;
-                _Running = true;
                 log.InfoFormat("Waiting for clients on port {0}", _Port);
                 while (_Running)
                 {
@@ -61,6 +60,8 @@ namespace DriverCore
                         clientID++;
                         log.InfoFormat("Starting client : " + clientID.ToString());
                         tcpProto.Run(clientID);
+                        // Handlers of ended connections are let go.
+                        _Clients.RemoveAll(c => !c.Running);
                         _Clients.Add(tcpProto);
                     }
                     catch (SocketException)
@@ -68,6 +69,8 @@ namespace DriverCore
                         //Thrown when the server is stopped by the user, safe to throw away
                     }
                 }
+                // A Stop that came before the listener started leaves it to be stopped here.
+                _Server.Stop();
             }
             catch (Exception ex)
             {
@@ -78,6 +81,8 @@ namespace DriverCore
 
         public void Run()
         {
+            // Running from here on, so a Stop right after Run is not undone by the thread.
+            _Running = true;
             _CoreThread = new Thread(TcpCoreThreadFunc);
             _CoreThread.Name = "TcpCoreThreadFunc";
             _CoreThread.Start();

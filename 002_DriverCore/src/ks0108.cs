@@ -65,6 +65,8 @@ namespace DriverCore
         public void Stop()
         {
             HardwareManager.RemoveDisplay(this);
+            ShutDown();
+            _Running = false;
         }
 
         /// <summary>
@@ -126,8 +128,8 @@ namespace DriverCore
 
 
         /// <summary>
-        /// Reports Running as soon as a configuration has succeeded. It does not check the
-        /// hardware.
+        /// Reports Running while a configured display is up (Stopped after Stop). It does not
+        /// check the hardware.
         /// </summary>
         public DriverState State
         {
@@ -136,7 +138,7 @@ namespace DriverCore
                 if (!_Configured)
                     return DriverState.NeedsConfiguration;
 
-                return DriverState.Running;
+                return _Running ? DriverState.Running : DriverState.Stopped;
             }
         }
 
@@ -154,7 +156,15 @@ namespace DriverCore
         public bool Start()
         {
             if (_Configured)
-                return true;
+            {
+                // A stopped driver sets its panel up again and brings its display back.
+                if (!_Running && Initialize() && Setup(ref _Config))
+                {
+                    HardwareManager.AddDisplay(this);
+                    _Running = true;
+                }
+                return _Running;
+            }
 
             return false;
         }
@@ -202,8 +212,8 @@ namespace DriverCore
         }
 
         /// <summary>
-        /// Any exception is swallowed and the method still returns true, so callers cannot tell
-        /// failure from success.
+        /// False when the settings do not parse or the native setup refuses them; the display is
+        /// then left out.
         /// </summary>
         public bool SetSettings(string ConfigString)
         {
@@ -218,7 +228,12 @@ namespace DriverCore
                 _LastSettings = config;
                 _Config.BaseAddr = uint.Parse(config["PORT"], System.Globalization.NumberStyles.AllowHexSpecifier);
 
-                Setup(ref _Config);
+                if (!Setup(ref _Config))
+                {
+                    _Running = false;
+                    _Configured = false;
+                    return false;
+                }
                 
                 HardwareManager.AddDisplay(this);
                 _Running = true;
@@ -227,7 +242,7 @@ namespace DriverCore
             }
             catch
             {
-                
+                return false;
             }
          
             return true;

@@ -56,19 +56,22 @@ namespace DriverCore.GX
             _log.Debug("Sending sync packet..");
 
             Random r = new Random();
+            SyncPacket rev = new SyncPacket();
+            rev.evt = new ManualResetEvent(false);
+
+            // Callers on several threads and the reader share the list, under its lock.
+            lock (_PacketList)
+            {
             do
             {
                 packet.TransactionID = (ushort?)r.Next(ushort.MaxValue);
 
             } while (_PacketList.ContainsKey(packet.TransactionID));
-                    
-            SyncPacket rev = new SyncPacket();
-            rev.evt = new ManualResetEvent(false);
-
 
             // The slot must be registered before writing, otherwise a fast reply could arrive
             // before the reader can find it.
             _PacketList[packet.TransactionID] = rev;
+            }
 
 
             _log.DebugFormat("Writng packet with transaction ID {0}", packet.TransactionID); 
@@ -77,9 +80,10 @@ namespace DriverCore.GX
             _log.DebugFormat("Waiting for return of transaction {0}", packet.TransactionID); 
             rev.evt.WaitOne();
 
-            GXPacket ret = _PacketList[packet.TransactionID].result;
+            GXPacket ret = rev.result;
 
-            _PacketList.Remove(packet.TransactionID);
+            lock (_PacketList) _PacketList.Remove(packet.TransactionID);
+            rev.evt.Close();
             _log.Debug("Sending sync packet  -Done");
             return ret;
         }
@@ -219,9 +223,12 @@ namespace DriverCore.GX
                     if (packet != null)
                     {
                         _log.DebugFormat("Got Packet Transaction ID : {0}", packet.TransactionID);
-                        if (packet.TransactionID != null && _PacketList.ContainsKey(packet.TransactionID))
+                        SyncPacket t = null;
+                        lock (_PacketList)
+                            if (packet.TransactionID != null && _PacketList.ContainsKey(packet.TransactionID))
+                                t = _PacketList[packet.TransactionID];
+                        if (t != null)
                         {
-                            SyncPacket t = _PacketList[packet.TransactionID];
                             t.result = packet;
                             t.evt.Set();
                         }
@@ -344,11 +351,13 @@ namespace DriverCore.GX
             _Running = false;
             // Gives the reader 1.5 s to leave its loop before aborting it, because ReadPacket may
             // block.
-            if(!_ReaderThread.Join(1500))
+            // An init that failed before the reader started, or no device, leaves nothing to end.
+            if(_ReaderThread != null && !_ReaderThread.Join(1500))
             {
                 _ReaderThread.Abort();
             }
 
+            if (_Device != null)
                 _Device.Close();
 
         }

@@ -11,7 +11,8 @@ namespace DriverCore.Messages
         /// </summary>
         public static string GetPassword(GXPacket message)
         {
-            return Encoding.UTF8.GetString(message.Data);
+            // An empty payload reaches here as no data at all.
+            return message.Data == null ? "" : Encoding.UTF8.GetString(message.Data);
         }
 
         /// <summary>

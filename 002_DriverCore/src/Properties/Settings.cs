@@ -22,6 +22,14 @@ namespace DriverCore.Properties
             get { return (bool)this["Hacks_Rotate"]; }
         }
 
+        /// <summary>The password that a client's login must give.</summary>
+        [ApplicationScopedSetting]
+        [DefaultSettingValue("Testing")]
+        public string Password
+        {
+            get { return (string)this["Password"]; }
+        }
+
         /// <summary>Swaps lit and dark pixels of every frame.</summary>
         [ApplicationScopedSetting]
         [DefaultSettingValue("False")]

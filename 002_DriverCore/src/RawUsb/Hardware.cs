@@ -100,7 +100,7 @@ namespace DriverCore.RawUsb
 
                         // The first call only queries the size needed for the detail data. Its
                         // return value is overwritten straight away.
-                        Result = Win32.SetupDiGetDeviceInterfaceDetail(DevInfoHandle,
+                        int Detail = Win32.SetupDiGetDeviceInterfaceDetail(DevInfoHandle,
                                                             ref DevInfo,
                                                             IntPtr.Zero,
                                                             0,
@@ -113,19 +113,23 @@ namespace DriverCore.RawUsb
                         // the managed struct; 5 is the value the code uses for that header.
                         DevDetail.cbSize = 5;
 
-                        Result = Win32.SetupDiGetDeviceInterfaceDetail(DevInfoHandle,
+                        Detail = Win32.SetupDiGetDeviceInterfaceDetail(DevInfoHandle,
                                                             ref DevInfo,
                                                             ref DevDetail,
                                                             Size,
                                                             IntPtr.Zero,
                                                             IntPtr.Zero);
 
-                        results.Add(DevDetail.DevicePath);
+                        // An interface whose detail cannot be read is passed by; the rest are
+                        // still listed.
+                        if (Detail != 0)
+                            results.Add(DevDetail.DevicePath);
 
                         DntIndex++;
                     }
                 }
 
+                Win32.SetupDiDestroyDeviceInfoList(DevInfoHandle);
             }
 
             return results;
