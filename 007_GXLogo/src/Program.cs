@@ -319,6 +319,12 @@ namespace GX_Logo
 
             } while (true);
 
+            p.Dispose();
+            f.Dispose();
+            text_bitmap.Dispose();
+            offs_gfx.Dispose();
+            offs_bitmap.Dispose();
+
         }
 
 
@@ -490,7 +496,8 @@ namespace GX_Logo
 
             // Levelled to the display size so that logo_buffer, indexed one byte per pixel,
             // matches the frame layout.
-            logo_bitmap = BitmapDithers.Level(128, logo_bitmap, new Size(dcc.Device.Width, dcc.Device.Height), Color.Black, Color.White, true);
+            using (Bitmap original = logo_bitmap)
+                logo_bitmap = BitmapDithers.Level(128, original, new Size(dcc.Device.Width, dcc.Device.Height), Color.Black, Color.White, true);
 
             logo_buffer = Buffers.GetMonochromeBuffer(logo_bitmap);
 
@@ -630,6 +637,8 @@ namespace GX_Logo
 
             stopper.Stop();
             Console.WriteLine("{0} frames in {1} ms ", frame_count, stopper.ElapsedMilliseconds);
+            offs_bitmap.Dispose();
+            logo_bitmap.Dispose();
 
         }
     }

@@ -114,7 +114,8 @@ namespace WinUsbSharp
 			uint BytesRead;
 			IntPtr buffer=Marshal.AllocHGlobal(1024);
 			string ret=string.Empty;
-			if (Native.WinUsb_GetDescriptor(_WinUsbHandle, Native.UsbDescriptorType.DESC_STRING, index, 0, 
+			// Index 0 means the device has no such string (string 0 is its language table).
+			if (index != 0 && Native.WinUsb_GetDescriptor(_WinUsbHandle, Native.UsbDescriptorType.DESC_STRING, index, 0, 
 				buffer, 1024, out BytesRead))
 			{
 				// The first byte is the total descriptor length, the second its type, then UTF-16

@@ -100,7 +100,8 @@ namespace WinUsbSharp
 					Console.WriteLine("D:{0}",d.DevicePath);
 					if (d.DevicePath.ToLower() == DevicePath.ToLower())
 					{
-						OnDeviceRemove(d);
+						// A suspended monitor has reported every device removed already.
+						if (!_Suspended) OnDeviceRemove(d);
 						_Devices.Remove(d);
 						d.Close();
 						break;
@@ -147,7 +148,6 @@ namespace WinUsbSharp
 			// Notifications will be sent to the window handle.
 			_hDevNotification = Native.RegisterDeviceNotification(_MonitorWindow.Handle, ref NotificationFilter, (uint)Native.DEVICE_NOTIFY.DEVICE_NOTIFY_WINDOW_HANDLE);
 
-			_Running = true;
 			while (_Running)
 			{
 				Application.DoEvents();
@@ -249,6 +249,8 @@ namespace WinUsbSharp
 
 		public void Start()
 		{
+			// Running from here on, so a Stop right after Start ends the thread's loop.
+			_Running = true;
 			_MonitorThread = new Thread(MonitorThreadFunc);
 			_MonitorThread.Start();
 		}
@@ -262,7 +264,8 @@ namespace WinUsbSharp
 				// Gives the loop a second to notice _Running, which matches its 1000 ms sleep,
 				// before forcing the thread down.
 				if (!_MonitorThread.Join(1000)) _MonitorThread.Abort();
-				_MonitorWindow.DestroyHandle();
+				// A thread stopped before it made its window leaves none to destroy.
+				if (_MonitorWindow != null) _MonitorWindow.DestroyHandle();
 			}
 		}
 	}
