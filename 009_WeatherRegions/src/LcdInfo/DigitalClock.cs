@@ -122,6 +122,7 @@ namespace LcdInfo
 				{
 					break;
 				}
+				f.Dispose();
 				fSize = fSize - 0.5f;
 			}
 		}

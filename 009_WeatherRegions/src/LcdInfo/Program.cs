@@ -30,13 +30,13 @@ namespace LcdInfo
         private static List<BaseApplet> _RunningApplets = new List<BaseApplet>();
 
         /// <summary>
-        /// Applets are stopped before the loop exits; the thread gets at most 500 ms to finish
-        /// before this returns.
+        /// The loop is told to end before the applets are stopped, so a scan still running starts
+        /// no more; the thread gets at most 500 ms to finish before this returns.
         /// </summary>
         public static void StopInfo()
         {
-            TearDownAllApplets();
             _Running = false;
+            TearDownAllApplets();
             _CoreThread.Join(500);
         }
 
@@ -53,12 +53,16 @@ namespace LcdInfo
         /// </summary>
         public static void TearDownAllApplets()
         {
+            // The core thread, a configuration change and StopInfo change the list, under its lock.
+            lock (_RunningApplets)
+            {
             for (int i = 0; i < _RunningApplets.Count; i++)
             {
                 _log.InfoFormat("Stopping  Applet {0} for {1}", _RunningApplets[i].GetType().Name, _RunningApplets[i].Device);
                 _RunningApplets[i].Stop();
             }
             _RunningApplets.Clear();
+            }
         }
 
         /// <summary>
@@ -184,6 +188,8 @@ namespace LcdInfo
         /// </summary>
         private static void OnRemovedDisplay(DCCClientDevice dev)
         {
+            lock (_RunningApplets)
+            {
             if (_RunningApplets.Count == 0)
             {
                 return;
@@ -206,6 +212,7 @@ namespace LcdInfo
                 _log.InfoFormat("Alive Applet {0} for {1}", _RunningApplets[i].GetType().Name, _RunningApplets[i].Device);
             }
             _log.Info("Removed Display : " + dev);
+            }
         }
 
         /// <summary>
@@ -215,9 +222,11 @@ namespace LcdInfo
         private static void OnNewDisplay(DCCClientDevice dev)
         {
             _log.Info("New Display : " + dev);
+            lock (_RunningApplets)
             foreach (string text in ConfigManager.Instance.RegisteredApplets.Keys)
             {
-                if (AppletAllowedToRun(dev, text))
+                // Once StopInfo has begun, no applet starts.
+                if (_Running && AppletAllowedToRun(dev, text))
                 {
                     _log.Info("Starting applet : " + text);
                     object[] args = new object[1] { dev };

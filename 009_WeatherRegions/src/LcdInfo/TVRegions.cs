@@ -19,7 +19,8 @@ namespace LcdInfo {
         }
 
         public override void Activate() {
-            // Subscribes on activation; repeated activation adds duplicate handlers.
+            // Subscribes on activation, once however often the layout is activated.
+            Program.MediaState.TV.MediaChanged -= new EventHandler(OnMediaChanged);
             Program.MediaState.TV.MediaChanged += new EventHandler(OnMediaChanged);
             base.Activate();
         }

@@ -205,7 +205,8 @@ namespace LcdInfo
         _Loading = true;
         if (File.Exists(SettingsFileName))
         {
-          StreamReader sr = File.OpenText(SettingsFileName);
+          using (StreamReader sr = File.OpenText(SettingsFileName))
+          {
           string l;
           while ((l = sr.ReadLine()) != null)
           {
@@ -214,6 +215,7 @@ namespace LcdInfo
               AddReport(report);
           }
           sr.Close();
+          }
         }
       }
       finally

@@ -311,6 +311,12 @@ namespace WeatherRegions
             {
                 Imagesize = "small";
             }
+            // day and _Location are set before the size, so the bitmap measured is the one drawn.
+            LoadAttribute(xmlElement, "day", ref day);
+            if (!LoadAttribute(xmlElement, "location", ref _Location))
+            {
+                _Location = ((WeatherDisplay)Display).LocationID;
+            }
             // Note: By default the with and height will take on the value of the image
             Int32 tmp = 0;
             if (LoadAttribute(xmlElement, "width", ref tmp))
@@ -319,9 +325,8 @@ namespace WeatherRegions
             }
             else
             {
-                // With no width given, the bitmap's own width is used. This reads Bitmap before
-                // "day" and "location" are loaded, so it uses day 0 and location 0, the field
-                // defaults. An unknown size makes Bitmap null and this line throws.
+                // With no width given, the bitmap's own width is used. An unknown size makes
+                // Bitmap null and this line throws.
                 size.Width = Bitmap.Width;
             }
             if (LoadAttribute(xmlElement, "height", ref tmp))
@@ -331,14 +336,6 @@ namespace WeatherRegions
             else
             {
                 size.Height = Bitmap.Height;
-            }
-
-            // day and _Location are set only after the size is fixed, so the final bitmap can
-            // differ from the one that was measured.
-            LoadAttribute(xmlElement, "day", ref day);
-            if (!LoadAttribute(xmlElement, "location", ref _Location))
-            {
-                _Location = ((WeatherDisplay)Display).LocationID;
             }
 
 
@@ -387,6 +384,11 @@ namespace WeatherRegions
             {
                 Imagesize = "small";
             }
+            LoadAttribute(xmlElement, "day", ref day);
+            if (!LoadAttribute(xmlElement, "location", ref _Location))
+            {
+                _Location = ((WeatherDisplay)Display).LocationID;
+            }
             // Note: By default the with and height will take on the value of the image
             Int32 tmp = 0;
             if (LoadAttribute(xmlElement, "width", ref tmp))
@@ -395,8 +397,7 @@ namespace WeatherRegions
             }
             else
             {
-                // Sizing reads the night bitmap of day 0 at location 0, because day and location
-                // are loaded afterwards.
+                // Sizing reads the night bitmap of the region's own day and location.
                 size.Width = Bitmap.Width;
             }
             if (LoadAttribute(xmlElement, "height", ref tmp))
@@ -406,12 +407,6 @@ namespace WeatherRegions
             else
             {
                 size.Height = Bitmap.Height;
-            }
-
-            LoadAttribute(xmlElement, "day", ref day);
-            if (!LoadAttribute(xmlElement, "location", ref _Location))
-            {
-                _Location = ((WeatherDisplay)Display).LocationID;
             }
 
 

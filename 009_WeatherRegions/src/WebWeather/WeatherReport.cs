@@ -1329,7 +1329,8 @@ namespace WebWeather
     }
     /// <summary>
     /// Reads the whole file before decoding, so the file handle is already closed while the image
-    /// exists. A missing file throws from File.ReadAllBytes.
+    /// exists; the memory stream stays open with the image, which reads from it for as long as it
+    /// lives. A missing file throws from File.ReadAllBytes.
     /// </summary>
     private Image LoadImage(string filename)
     {
@@ -1340,7 +1341,6 @@ namespace WebWeather
 
       mstream.Seek(0, SeekOrigin.Begin);
       img = Image.FromStream(mstream);
-      mstream.Dispose();
       return img;
     }
     public string ID

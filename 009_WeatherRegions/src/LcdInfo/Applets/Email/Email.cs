@@ -169,6 +169,9 @@ using log4net;
 			while (true)
 			{
 				str = Response();
+				// A closed connection gives no more lines.
+				if (str.Length == 0)
+					throw new Pop3Exception("Connection closed during RETR");
 				// A line holding only "." ends a multi-line POP3 reply.
 				if (str == ".\r\n")
 				{
