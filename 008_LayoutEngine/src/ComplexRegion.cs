@@ -40,6 +40,13 @@ namespace LayoutEngine
 				region.Activate();
 		}
 
+		public override void Deactivate()
+		{
+			base.Deactivate();
+			foreach (Region region in regions)
+				region.Deactivate();
+		}
+
 		public override void OnTick()
 		{
 			base.OnTick();

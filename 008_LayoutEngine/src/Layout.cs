@@ -54,6 +54,11 @@ namespace LayoutEngine
 			root.Activate();
 		}
 
+		public void Deactivate()
+		{
+			root.Deactivate();
+		}
+
 		public void OnTick()
 		{
 			root.OnTick();

@@ -56,13 +56,16 @@ namespace LayoutEngine
 		}
 
 		/// <summary>
-		/// The layout shown; one not loaded yet is loaded when it is set.
+		/// The layout shown; one not loaded yet is loaded when it is set, and the one shown before
+		/// is deactivated.
 		/// </summary>
 		public Layout Layout
 		{
 			get { return layout; }
 			set
 			{
+				if (layout != null && layout != value)
+					layout.Deactivate();
 				if (value != null)
 				{
 					if (!value.Loaded) value.Load();

@@ -85,6 +85,14 @@ namespace LayoutEngine
 			Invalidate();
 		}
 
+		/// <summary>
+		/// Called when the layout holding the region is no longer shown: what the region
+		/// subscribed to lets go of it.
+		/// </summary>
+		public virtual void Deactivate()
+		{
+		}
+
 		public virtual void Load(XmlElement xmlElement)
 		{
 			LoadAttribute(xmlElement, "x", ref x);

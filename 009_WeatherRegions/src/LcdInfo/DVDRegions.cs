@@ -21,9 +21,16 @@ namespace LcdInfo
         }
 
         public override void Activate() {
-            // Subscribes on activation, not on load; every activation adds another handler.
+            // Subscribes on activation, once however often the layout is activated.
+            Program.MediaState.DVD.MediaChanged -= new EventHandler(OnMediaChanged);
             Program.MediaState.DVD.MediaChanged += new EventHandler(OnMediaChanged);
             base.Activate();
+        }
+
+        public override void Deactivate() {
+            // The layout is no longer shown: the media state lets go of the region.
+            Program.MediaState.DVD.MediaChanged -= new EventHandler(OnMediaChanged);
+            base.Deactivate();
         }
 
         public override void Load(XmlElement xmlElement) {
@@ -66,6 +73,12 @@ namespace LcdInfo
             base.Load(xmlElement);
             // Subscribes once per load to redraw when the disc changes.
             Program.MediaState.DVD.MediaChanged += new EventHandler(OnMediaChanged);
+        }
+
+        public override void Deactivate() {
+            // The layout is no longer shown: the media state lets go of the region.
+            Program.MediaState.DVD.MediaChanged -= new EventHandler(OnMediaChanged);
+            base.Deactivate();
         }
 
         public override String Text {

@@ -63,7 +63,9 @@ namespace LcdInfo {
                 }
             } finally {
                 // The session is ended only after Running turns false, or when Stop aborts the
-                // thread, so that it does not outlive the applet.
+                // thread, so that it does not outlive the applet; nor do its media state handlers.
+                if (_LayoutManager != null)
+                    _LayoutManager.RemoveEventHandlers();
                 sess.End();
             }
         }

@@ -133,6 +133,21 @@ namespace LcdInfo
 		}
 
 		/// <summary>
+		/// When the applet ends: the media state lets go of this manager and of the regions of the
+		/// layout shown.
+		/// </summary>
+		public void RemoveEventHandlers()
+		{
+			Program.MediaState.OnMSASEvent -= new Microsoft.MediaCenter.Samples.MediaState.MediaState.MSASEventHandler(MediaState_OnMSASEvent);
+			Program.MediaState.MediaCenter.Started -= new EventHandler(OnMediaCenterStarted);
+			Program.MediaState.MediaCenter.Ended -= new EventHandler(OnMediaCenterStopped);
+			Program.MediaState.MediaCenter.VolumeChanged -= new EventHandler(OnMediaCenterVolumeChanged);
+			Program.MediaState.MediaCenter.MuteChanged -= new EventHandler(OnMediaCenterVolumeChanged);
+			Program.MediaState.MediaCenter.NavigationChanged -= new EventHandler(OnMediaCenterNavigationChanged);
+			Layout = null;
+		}
+
+		/// <summary>
 		/// Chooses a playback layout from the session type; both CD session kinds share the
 		/// music-play layout, and unlisted types keep the current layout.
 		/// </summary>

@@ -21,9 +21,16 @@ namespace LcdInfo
         }
 
         public override void Activate() {
-            // Subscribes on activation; each activation adds another handler.
+            // Subscribes on activation, once however often the layout is activated.
+            Program.MediaState.Music.MediaChanged -= new EventHandler(OnMediaChanged);
             Program.MediaState.Music.MediaChanged += new EventHandler(OnMediaChanged);
             base.Activate();
+        }
+
+        public override void Deactivate() {
+            // The layout is no longer shown: the media state lets go of the region.
+            Program.MediaState.Music.MediaChanged -= new EventHandler(OnMediaChanged);
+            base.Deactivate();
         }
 
         public override void Load(XmlElement xmlElement) {
@@ -69,6 +76,12 @@ namespace LcdInfo
             Program.MediaState.Music.MediaChanged += new EventHandler(OnMediaChanged);
         }
 
+        public override void Deactivate() {
+            // The layout is no longer shown: the media state lets go of the region.
+            Program.MediaState.Music.MediaChanged -= new EventHandler(OnMediaChanged);
+            base.Deactivate();
+        }
+
         public override String Text {
             get {
                 return Program.MediaState.Music.MediaName;
@@ -96,6 +109,12 @@ namespace LcdInfo
         public override void Load(XmlElement xmlElement) {
             base.Load(xmlElement);
             Program.MediaState.Music.MediaChanged += new EventHandler(OnMediaChanged);
+        }
+
+        public override void Deactivate() {
+            // The layout is no longer shown: the media state lets go of the region.
+            Program.MediaState.Music.MediaChanged -= new EventHandler(OnMediaChanged);
+            base.Deactivate();
         }
 
         public override String Text {
@@ -128,6 +147,12 @@ namespace LcdInfo
         public override void Load(XmlElement xmlElement) {
             base.Load(xmlElement);
             Program.MediaState.Music.MediaChanged += new EventHandler(OnMediaChanged);
+        }
+
+        public override void Deactivate() {
+            // The layout is no longer shown: the media state lets go of the region.
+            Program.MediaState.Music.MediaChanged -= new EventHandler(OnMediaChanged);
+            base.Deactivate();
         }
 
         public override String Text {

@@ -25,6 +25,12 @@ namespace LcdInfo
             Program.MediaState.Pictures.MediaChanged += new EventHandler(OnMediaChanged);
         }
 
+        public override void Deactivate() {
+            // The layout is no longer shown: the media state lets go of the region.
+            Program.MediaState.Pictures.MediaChanged -= new EventHandler(OnMediaChanged);
+            base.Deactivate();
+        }
+
         /// <summary>
         /// Last picture text seen, used to detect a slideshow change during drawing.
         /// </summary>

@@ -26,6 +26,12 @@ namespace LcdInfo
             Program.MediaState.Radio.MediaChanged += new EventHandler(OnMediaChanged);
         }
 
+        public override void Deactivate() {
+            // The layout is no longer shown: the media state lets go of the region.
+            Program.MediaState.Radio.MediaChanged -= new EventHandler(OnMediaChanged);
+            base.Deactivate();
+        }
+
         public override String Text {
             get {
                 return Program.MediaState.Radio.Frequency;

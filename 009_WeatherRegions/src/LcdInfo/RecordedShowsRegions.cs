@@ -25,6 +25,12 @@ namespace LcdInfo {
             Program.MediaState.TVRecorded.MediaChanged += new EventHandler(OnMediaChanged);
         }
 
+        public override void Deactivate() {
+            // The layout is no longer shown: the media state lets go of the region.
+            Program.MediaState.TVRecorded.MediaChanged -= new EventHandler(OnMediaChanged);
+            base.Deactivate();
+        }
+
         public override String Text {
             get {
                 return Program.MediaState.TVRecorded.MediaName;
@@ -61,6 +67,12 @@ namespace LcdInfo {
             Program.MediaState.TVRecorded.MediaChanged += new EventHandler(OnMediaChanged);
         }
 
+        public override void Deactivate() {
+            // The layout is no longer shown: the media state lets go of the region.
+            Program.MediaState.TVRecorded.MediaChanged -= new EventHandler(OnMediaChanged);
+            base.Deactivate();
+        }
+
         public override String Text {
             get {
                 // Prefixes the channel, e.g. 4 gives "Channel 4".
@@ -89,6 +101,12 @@ namespace LcdInfo {
         public override void Load(XmlElement xmlElement) {
             base.Load(xmlElement);
             Program.MediaState.TVRecorded.MediaChanged += new EventHandler(OnMediaChanged);
+        }
+
+        public override void Deactivate() {
+            // The layout is no longer shown: the media state lets go of the region.
+            Program.MediaState.TVRecorded.MediaChanged -= new EventHandler(OnMediaChanged);
+            base.Deactivate();
         }
 
         public override String Text {

@@ -25,6 +25,12 @@ namespace LcdInfo {
             base.Activate();
         }
 
+        public override void Deactivate() {
+            // The layout is no longer shown: the media state lets go of the region.
+            Program.MediaState.TV.MediaChanged -= new EventHandler(OnMediaChanged);
+            base.Deactivate();
+        }
+
         public override void Load(XmlElement xmlElement) {
             // Set before base.Load so XML can override.
             base.Trimming = TextTrimming.EllipsisWord;
@@ -62,6 +68,12 @@ namespace LcdInfo {
             Program.MediaState.TV.MediaChanged += new EventHandler(OnMediaChanged);
         }
 
+        public override void Deactivate() {
+            // The layout is no longer shown: the media state lets go of the region.
+            Program.MediaState.TV.MediaChanged -= new EventHandler(OnMediaChanged);
+            base.Deactivate();
+        }
+
         public override String Text {
             get {
                 // e.g. channel 7 gives "Channel 7".
@@ -90,6 +102,12 @@ namespace LcdInfo {
         public override void Load(XmlElement xmlElement) {
             base.Load(xmlElement);
             Program.MediaState.TV.MediaChanged += new EventHandler(OnMediaChanged);
+        }
+
+        public override void Deactivate() {
+            // The layout is no longer shown: the media state lets go of the region.
+            Program.MediaState.TV.MediaChanged -= new EventHandler(OnMediaChanged);
+            base.Deactivate();
         }
 
         public override String Text {

@@ -27,6 +27,12 @@ namespace LcdInfo
             Program.MediaState.Video.MediaChanged += new EventHandler(OnMediaChanged);
         }
 
+        public override void Deactivate() {
+            // The layout is no longer shown: the media state lets go of the region.
+            Program.MediaState.Video.MediaChanged -= new EventHandler(OnMediaChanged);
+            base.Deactivate();
+        }
+
         public override String Text {
             get {
                 return Program.MediaState.Video.MediaName;
