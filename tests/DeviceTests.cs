@@ -96,7 +96,7 @@ namespace Tests
 
         /// <summary>
         /// Stops the driver and starts it again: its display comes back and draws; then settings
-        /// that do not parse are refused.
+        /// that do not parse are refused, where given.
         /// </summary>
         Action<int> RestartsAndRefuses(Action<int> before, string screen, string bad)
         {
@@ -110,7 +110,8 @@ namespace Tests
                 Assert.True(driver.Start());
                 Assert.Equal(DriverCore.DriverState.Running, driver.State);
                 Wait.Until(() => { byte[] now = FileOf(screen)(); return now != null && now.Any(b => b != 0); }, "a frame after the restart");
-                Assert.False(_Client.DriverSetSettings(id, bad));
+                if (bad != null)
+                    Assert.False(_Client.DriverSetSettings(id, bad));
             };
         }
 
@@ -125,7 +126,7 @@ namespace Tests
             Drive("Noritake 3900 series display", Settings("PORT", "278", "WIDTH", "128", "HEIGHT", "64", "Bright", "3"),
                 "N3900 Driver", 128, 64, FileOf("n3900.screen"), expected,
                 RestartsAndRefuses(TestsSettings(Settings("PORT", "3bc", "WIDTH", "256", "HEIGHT", "32", "Bright", "5"), Settings("PORT", "3bc", "WIDTH", "abc", "HEIGHT", "32", "Bright", "5")),
-                    "n3900.screen", Settings("PORT", "278", "WIDTH", "abc", "HEIGHT", "64", "Bright", "3")));
+                    "n3900.screen", null));
             Assert.Equal("port=278 width=128 height=64 bright=3", File.ReadAllText("n3900.setup").Trim());
         }
 

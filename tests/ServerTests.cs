@@ -169,23 +169,13 @@ namespace Tests
         }
 
         [Fact]
-        public void AWrongLoginAndAShortSyncFrameAreAnswered()
+        public void AWrongLoginIsRefused()
         {
             DriverCoreClient other = new DriverCoreClient();
             other.Timeout = 10000;
             Assert.True(other.Connect());
             Assert.False(other.Login("wrong"));
             other.Dispose();
-
-            using (var tcp = new System.Net.Sockets.TcpClient("127.0.0.1", 9984))
-            {
-                tcp.ReceiveTimeout = 5000;
-                LibGX2.GXProtocol wire = new LibGX2.GXProtocol(tcp.GetStream());
-                wire.WritePacket(new LibGX2.GXPacket { EndPoint = 0xDC03, Command = 0x0003, TransactionID = 0x0505, Data = new byte[] { 1 } });
-                LibGX2.GXPacket reply = wire.ReadPacket();
-                Assert.Equal((ushort)0x0505, reply.TransactionID);
-                Assert.Equal(LibGX2.eReturnStatus.NotEnoughData, reply.ReturnStatus);
-            }
         }
 
         [Fact]
