@@ -272,7 +272,12 @@ namespace DriverCore
             {
                 // Reset before selection so a wake-up arriving during this pass is not lost.
                 _WakeUpPulse.Reset();
-                Session current = SelectSession();
+                Session preferred, current;
+                lock (this)
+                {
+                    preferred = _CurrentSession;
+                    current = SelectSession();
+                }
                 if (current == null)
                 {
                     //Screen Savers only happen every second
@@ -300,7 +305,11 @@ namespace DriverCore
                     DisplaySessionFrame (current);
                     DisplaySessionBacklight(current);
                     DisplaySessionContrast (current);
-                    _CurrentSession = current;
+                    // A session made current meanwhile (AddSession, SetActiveSession) is kept: the
+                    // next pass shows it.
+                    lock (this)
+                        if (_CurrentSession == preferred)
+                            _CurrentSession = current;
                     _Shown = current;
                 }
                 else
@@ -385,6 +394,7 @@ namespace DriverCore
             ScanWaitHandles();
             // A removed current session is replaced at once so the worker does not keep showing
             // it.
+            lock (this)
             if (_CurrentSession == s)
             {
                 _CurrentSession = SelectSession();
