@@ -240,7 +240,13 @@ namespace DriverCore
                 _Height = Height;
                 _Bright = bright;
 
-                Setup(ref _Config);
+                // Hardware that is absent or a port that cannot be reached refuses the setup.
+                if (!Setup(ref _Config))
+                {
+                    _Running = false;
+                    _Configured = false;
+                    return false;
+                }
                 
                 HardwareManager.AddDisplay(this);
                 _Running = true;

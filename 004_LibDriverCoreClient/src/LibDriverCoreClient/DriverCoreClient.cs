@@ -36,7 +36,7 @@ namespace LibDriverCoreClient
 
         public event InvalidSessionDelegate OnInvalidSession
         {
-            // Subscription locks on this, the same object that guards transaction id selection.
+            // Subscription locks on this client; transaction ids are chosen under the wait list's lock.
             add { lock (this) { _invalidSession += value; } }
             remove { lock (this) { _invalidSession -= value; } }
         }
