@@ -14,8 +14,7 @@ namespace CoreInterfaces
 				try 
 				{
 					System.Configuration.AppSettingsReader ar = new System.Configuration.AppSettingsReader();
-					int ret = (int) ar.GetValue("LogDetails",typeof(int));
-					return ret;
+					return (int) ar.GetValue("LogDetails",typeof(int));
 				}
 				catch 
 				{

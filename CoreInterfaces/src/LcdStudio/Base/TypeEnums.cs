@@ -61,7 +61,7 @@ namespace LcdStudio.CoreInterfaces
 
 		{get;}
 
-		CoreInterfaces.LcdDataItem GetItem(string key);
+		LcdDataItem GetItem(string key);
 
 		/// <summary>
 		/// The returned group id is what the group overloads of RegisterVariable and
@@ -88,7 +88,7 @@ namespace LcdStudio.CoreInterfaces
 
 		void RegisterVariable(int group, string key, string treeNode, double min, double max);		
 
-		void RegisterItem(CoreInterfaces.LcdDataItem item);
+		void RegisterItem(LcdDataItem item);
 
 		LcdDataItem GetValue(string key);
 

@@ -49,7 +49,7 @@ namespace LcdStudio.CoreInterfaces
 		public Dispatch(long Milliseconds, DispatchCallback callback, object state)
 		{
 			// For example, 1500 gives a due time of DateTime.Now plus 1.5 seconds.
-			this._TimeOfExecution = DateTime.Now.AddMilliseconds((double)Milliseconds);
+			this._TimeOfExecution = DateTime.Now.AddMilliseconds(Milliseconds);
 			this._Callback = callback;
 			this._State = state;	
 		}
@@ -69,7 +69,7 @@ namespace LcdStudio.CoreInterfaces
 		}
 		public Dispatch(long Milliseconds, DispatchCallback callback)
 		{
-			this._TimeOfExecution = DateTime.Now.AddMilliseconds((double)Milliseconds);
+			this._TimeOfExecution = DateTime.Now.AddMilliseconds(Milliseconds);
 			this._Callback = callback;
 			this._State = null;	
 		}

@@ -13,7 +13,7 @@ namespace LcdStudio.CoreInterfaces
 		public string Type;
 		public bool Loaded;
 		public bool Visible;
-		public CoreInterfaces.IPlugin PluginRef;
+		public IPlugin PluginRef;
 		/// <summary>
 		/// This is used to print a description padded with space that lines up
 		/// correctly in a combobox not using a fixed font,
