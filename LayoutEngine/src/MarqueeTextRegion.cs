@@ -106,32 +106,32 @@ namespace LayoutEngine
 			
 			// One 10 ms segment per pixel, so the scroll speed is about 100 pixels per second; a
 			// 300 pixel overflow takes about 3 seconds.
-			for (int zoom=0; zoom<scrollLength; zoom++)	
+			for (int step=0; step<scrollLength; step++)	
 			{
 				segment = new TimelineSegment();
 				segment.DurationMilliseconds = 10;
-				segment.Data = new MarqueeTextSegmentData(zoom, 1.0f);
+				segment.Data = new MarqueeTextSegmentData(step, 1.0f);
 				timeline.Segments.Add(segment);
 			}
 			
 			if (Display.ColorDepth > 1)
 			{
-				for (int zoom=0; zoom<10; zoom++)
+				for (int step=0; step<10; step++)
 				{
 					segment = new TimelineSegment();
 					segment.DurationMilliseconds = 50;
 					// Fades out at the far end in ten 50 ms steps, opacity 1.0, 0.9 and so on down
 					// to 0.1, and never reaches 0 within this loop.
-					segment.Data = new MarqueeTextSegmentData(scrollLength, 1.0f - 0.1f*zoom);
+					segment.Data = new MarqueeTextSegmentData(scrollLength, 1.0f - 0.1f*step);
 					timeline.Segments.Add(segment);
 				}
-				for (int zoom=0; zoom<10; zoom++)
+				for (int step=0; step<10; step++)
 				{
 					segment = new TimelineSegment();
 					segment.DurationMilliseconds = 15;
 					// Fades back in at offset 0 in ten 15 ms steps from 0.0 to 0.9; the timeline
 					// then wraps to the first segment at full opacity.
-					segment.Data = new MarqueeTextSegmentData(0, 0.1f*zoom);
+					segment.Data = new MarqueeTextSegmentData(0, 0.1f*step);
 					timeline.Segments.Add(segment);
 				}
 			}
@@ -144,11 +144,11 @@ namespace LayoutEngine
 				segment.Data = new MarqueeTextSegmentData(scrollLength, 1.0f);
 				timeline.Segments.Add(segment);
 			
-				for (int zoom=0; zoom<scrollLength; zoom++)	
+				for (int step=0; step<scrollLength; step++)	
 				{
 					segment = new TimelineSegment();
 					segment.DurationMilliseconds = 10;
-					segment.Data = new MarqueeTextSegmentData(scrollLength - zoom, 1.0f);
+					segment.Data = new MarqueeTextSegmentData(scrollLength - step, 1.0f);
 					timeline.Segments.Add(segment);
 				}
 			}

@@ -75,8 +75,7 @@ namespace LayoutEngine
 		{
 			get 
 			{	
-				TimeSpan temp = DateTime.Now - startTime;
-				return temp >= duration;
+				return DateTime.Now - startTime >= duration;
 			}
 		}
 		#endregion
