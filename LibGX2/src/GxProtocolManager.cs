@@ -35,24 +35,24 @@ namespace LibGX2
             _Protocol = new GXProtocol(stream); 
         }
 
-        private void FireOnFireOnReceive(GXPacket packet)
+        private void FireOnReceive(GXPacket packet)
         {
             // Takes a local copy so a concurrent unsubscribe cannot null the delegate between the
             // check and the call.
-            PacketHandler hand = OnReceive;
+            PacketHandler handler = OnReceive;
 
-            if((hand != null) && (packet != null))
+            if((handler != null) && (packet != null))
             {
-                hand(packet, this);
+                handler(packet, this);
             }           
         }
 
         private void FireOnDisconnect()
         {
-            EventHandler hand = OnDisconnect;
-            if (hand != null)
+            EventHandler handler = OnDisconnect;
+            if (handler != null)
             {
-                hand(this, EventArgs.Empty);
+                handler(this, EventArgs.Empty);
             }
         }
 
@@ -62,7 +62,7 @@ namespace LibGX2
         /// </summary>
         public void SubscribeToEvent(UInt16 endPoint, UInt16 command, PacketHandler handler)
         {
-            uint key = (UInt32)(((UInt32)endPoint << 16) | command);
+            uint key = ((UInt32)endPoint << 16) | command;
 
             // Extra handlers for the same key are combined into a multicast delegate.
             lock (_Subscriptions)
@@ -80,7 +80,7 @@ namespace LibGX2
         /// Runs on the reader thread. True means a subscriber took the packet, so OnReceive is not
         /// raised.
         /// </summary>
-        private bool CheckSubScription(GXPacket packet)
+        private bool CheckSubscription(GXPacket packet)
         {
             if ((packet.EndPoint != null) && (packet.Command != null))
             {
@@ -119,7 +119,7 @@ namespace LibGX2
                 }
                 if(packet != null)
                 {
-                    if(!CheckSubScription(packet))
+                    if(!CheckSubscription(packet))
                     {
                         ProcessMessage(packet);
                     }
@@ -176,7 +176,7 @@ namespace LibGX2
         /// </summary>
         protected virtual void ProcessMessage(GXPacket packet)
         {            
-            FireOnFireOnReceive(packet); 
+            FireOnReceive(packet); 
         }
 
 

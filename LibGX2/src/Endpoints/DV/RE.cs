@@ -7,8 +7,8 @@ namespace LibGX2.Endpoints.DV
     {
         public RE() : base()
         {
-            EndPoint = 0x4456;
-            Command = 0x5245;
+            EndPoint = (ushort)eEndpoints.DV;
+            Command = (ushort)eDVCommand.RE;
         }
     }
 }

@@ -8,8 +8,8 @@ namespace LibGX2.Endpoints.DV
     {
         public XX()
         {
-            EndPoint = 0x4456;
-            Command = 0x5858;
+            EndPoint = (ushort)eEndpoints.DV;
+            Command = (ushort)eDVCommand.XX;
         }
     }
 }

@@ -7,8 +7,8 @@ namespace LibGX2.Endpoints.FB
     {
         public FG() : base()
         {
-            EndPoint = 0x4642;
-            Command = 0x4647;
+            EndPoint = (ushort)eEndpoints.FB;
+            Command = (ushort)eFBCommand.FG;
         }
     }
 }

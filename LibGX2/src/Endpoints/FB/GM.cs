@@ -7,8 +7,8 @@ namespace LibGX2.Endpoints.FB
     {
         public GM() : base()
         {
-            EndPoint = 0x4642;
-            Command = 0x474D;
+            EndPoint = (ushort)eEndpoints.FB;
+            Command = (ushort)eFBCommand.GM;
         }
     }
 }

@@ -7,12 +7,12 @@ namespace LibGX2.Endpoints.GX
         /// </summary>
         public DV()
         {
-            EndPoint = 0x4758;
-            Command = 0x4456;
+            EndPoint = (ushort)eEndpoints.GX;
+            Command = (ushort)eGXCommands.DV;
         }
         public DV(GXPacket packet)
         {
-            packet.CheckID(0x4758, 0x4456);
+            packet.CheckID((ushort)eEndpoints.GX, (ushort)eGXCommands.DV);
             packet.Copy(this);
         }
     }

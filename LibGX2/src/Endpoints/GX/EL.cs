@@ -7,15 +7,15 @@ namespace LibGX2.Endpoints.GX
     {
         public EL() : base()
         {
-            EndPoint = 0x4758;
-            Command = 0x454c;
+            EndPoint = (ushort)eEndpoints.GX;
+            Command = (ushort)eGXCommands.EL;
         }
 
         public EL(GXPacket packet)
             : base()
         {
             // Throws if the endpoint or command does not match.
-            packet.CheckID(0x4758, 0x454c);
+            packet.CheckID((ushort)eEndpoints.GX, (ushort)eGXCommands.EL);
             packet.Copy(this);
         }
     }

@@ -6,8 +6,8 @@ namespace LibGX2.Endpoints.IR {
     {
         public IF() : base()
         {
-            EndPoint = 0x4952;
-            Command = 0x4946;
+            EndPoint = (ushort)eEndpoints.IR;
+            Command = (ushort)eIRCommand.IF;
         }
     }
 }

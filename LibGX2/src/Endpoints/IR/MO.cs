@@ -9,7 +9,7 @@ namespace LibGX2.Endpoints.IR
 
         public MO(IRMode mode)
         {
-            EndPoint = (ushort)LibGX2.eEndpoints.IR;
+            EndPoint = (ushort)eEndpoints.IR;
             Command = (ushort)eIRCommand.MO;
             _Mode = mode;
         }

@@ -9,13 +9,13 @@ namespace LibGX2.Endpoints.LC
         /// </summary>
         public DC(byte Contrast)
         {
-            EndPoint = 0x4C43;
-            Command = 0x4443;
+            EndPoint = (ushort)eEndpoints.LC;
+            Command = (ushort)eLCCommand.DC;
             _Contrast = Contrast;
         }
         public DC(GXPacket packet)
         {
-            packet.CheckID(0x4C43, 0x4443);
+            packet.CheckID((ushort)eEndpoints.LC, (ushort)eLCCommand.DC);
             packet.Copy(this);
         }
         /// <summary>

@@ -12,8 +12,8 @@ namespace LibGX2.Endpoints.LC
         public DH(byte red, byte green, byte blue)
             : base()
         {
-            EndPoint = 0x4C43;
-            Command = 0x4448;
+            EndPoint = (ushort)eEndpoints.LC;
+            Command = (ushort)eLCCommand.DH;
 
             _dR = red;
             _dG = green;
@@ -23,7 +23,7 @@ namespace LibGX2.Endpoints.LC
         public DH(GXPacket packet)
             : base()
         {
-            packet.CheckID(0x4C43, 0x4448);
+            packet.CheckID((ushort)eEndpoints.LC, (ushort)eLCCommand.DH);
             // The colour fields stay zero, because Copy only fills the header and Data.
             packet.Copy(this);
         }

@@ -10,7 +10,7 @@ namespace LibGX2.Endpoints.LC
 
         public IF()
         {
-            EndPoint = (ushort)LibGX2.eEndpoints.LC;
+            EndPoint = (ushort)eEndpoints.LC;
             Command = (ushort)eLCCommand.IF;
         }
 

@@ -9,12 +9,12 @@ namespace LibGX2.Endpoints.LC
         /// </summary>
         public RB()
         {
-            EndPoint = 0x4C43;
-            Command = 0x5242;
+            EndPoint = (ushort)eEndpoints.LC;
+            Command = (ushort)eLCCommand.RB;
         }
         public RB(GXPacket packet)
         {
-            packet.CheckID(0x4C43, 0x5242);
+            packet.CheckID((ushort)eEndpoints.LC, (ushort)eLCCommand.RB);
             packet.Copy(this);
         }
     }

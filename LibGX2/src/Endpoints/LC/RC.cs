@@ -7,8 +7,8 @@ namespace LibGX2.Endpoints.LC
         /// </summary>
         public RC()
         {
-            EndPoint = 0x4C43;
-            Command = 0x5243;
+            EndPoint = (ushort)eEndpoints.LC;
+            Command = (ushort)eLCCommand.RC;
         }
 
         /// <summary>
@@ -17,7 +17,7 @@ namespace LibGX2.Endpoints.LC
         /// </summary>
         public RC(GXPacket packet)
         {
-            packet.CheckID(0x4C43, 0x5243);
+            packet.CheckID((ushort)eEndpoints.LC, (ushort)eLCCommand.RC);
             packet.Copy(this);
         }
     }

@@ -4,15 +4,15 @@ namespace LibGX2.Endpoints.LC {
     /// </summary>
     public class RH : GXPacket {
         public RH() : base() {
-            EndPoint = 0x4C43;
-            Command = 0x5248;
+            EndPoint = (ushort)eEndpoints.LC;
+            Command = (ushort)eLCCommand.RH;
         }
 
         /// <summary>
         /// Throws an ArgumentException if the packet has a different endpoint or command.
         /// </summary>
         public RH(GXPacket packet) : base() {
-            packet.CheckID(0x4C43,0x5248);
+            packet.CheckID((ushort)eEndpoints.LC, (ushort)eLCCommand.RH);
             packet.Copy(this);
         }
 

@@ -12,14 +12,14 @@ namespace LibGX2.Endpoints.LC
         // Set Brightness
         public SB(byte brightness)
         {
-            EndPoint = 0x4C43;
-            Command = 0x5342;
+            EndPoint = (ushort)eEndpoints.LC;
+            Command = (ushort)eLCCommand.SB;
             _Brightness = brightness;
         }
 
         public SB(GXPacket packet)
         {
-            packet.CheckID(0x4C43, 0x5342);
+            packet.CheckID((ushort)eEndpoints.LC, (ushort)eLCCommand.SB);
             packet.Copy(this);
         }
         /// <summary>

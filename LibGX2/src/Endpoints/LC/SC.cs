@@ -12,14 +12,14 @@ namespace LibGX2.Endpoints.LC
 
         public SC(byte contrast)
         {
-            EndPoint = 0x4C43;
-            Command = 0x5343;
+            EndPoint = (ushort)eEndpoints.LC;
+            Command = (ushort)eLCCommand.SC;
             _Contrast = contrast;
         }
 
         public SC(GXPacket packet)
         {
-            packet.CheckID(0x4C43, 0x5343);
+            packet.CheckID((ushort)eEndpoints.LC, (ushort)eLCCommand.SC);
             packet.Copy(this);
         }
         /// <summary>

@@ -30,8 +30,8 @@ namespace LibGX2.Endpoints.LC
         public SH(byte red, byte green, byte blue)
             : base()
         {
-            EndPoint = 0x4C43;
-            Command = 0x5348;
+            EndPoint = (ushort)eEndpoints.LC;
+            Command = (ushort)eLCCommand.SH;
 
             _Red = red;
             _Green = green;
@@ -43,7 +43,7 @@ namespace LibGX2.Endpoints.LC
         {
             // Copy leaves the colour fields at zero, because only the header and Data are taken
             // from the packet.
-            packet.CheckID(0x4C43, 0x5348);
+            packet.CheckID((ushort)eEndpoints.LC, (ushort)eLCCommand.SH);
             packet.Copy(this);
         }
 
