@@ -8,7 +8,6 @@ using LibDriverCoreClient.Messages.Requests;
 using LibDriverCoreClient.Messages.Responses;
 using LibDriverCoreClient.Messages.Requests.Configuration;
 using LibDriverCoreClient.Messages.Responses.Configuration;
-using LibDriverCoreClient.Messages.Requests;
 
 
 using System.Threading;
@@ -88,7 +87,6 @@ namespace LibDriverCoreClient
             // Find an usable transID
             UInt16 transactionId;
             DrivercoreCallBack callback;
-            GXPacket response;
             callback = new DrivercoreCallBack(_Timeout);
             lock (_WaitList)
             {
@@ -114,8 +112,7 @@ namespace LibDriverCoreClient
                 // With _Timeout at -1 the wait passes that value to the callback; the response is
                 // whatever the receive handler or a cancel stored in callback.Message.
                 callback.Wait();
-                response = callback.Message;
-                return response;
+                return callback.Message;
             }
             catch (IOException)
             {
@@ -220,8 +217,7 @@ namespace LibDriverCoreClient
         {
             ListSessions request = new ListSessions((UInt16)deviceID);
             GXPacket response = SendSyncMessage (request);
-            SessionList rep = new SessionList(response);
-            return rep;
+            return new SessionList(response);
         }
 
         public void SetActiveSession(Int32 sessionID)
@@ -244,8 +240,7 @@ namespace LibDriverCoreClient
         {
             ListDevices listAllDevicesRequest = new ListDevices();
             GXPacket response = SendSyncMessage(listAllDevicesRequest);
-            DeviceList rep = new DeviceList(response);
-            return rep;                   
+            return new DeviceList(response);
         }
 
         
@@ -253,9 +248,8 @@ namespace LibDriverCoreClient
         {
             ListAvailableDrivers listAllDriversRequest = new ListAvailableDrivers();
             GXPacket response = SendSyncMessage(listAllDriversRequest);
-            
-            DriverList rep = new DriverList(response);
-            return rep;
+
+            return new DriverList(response);
         }
 
         public AddDriverResponse AddDriver(Int32 ConfigurationID)
@@ -289,23 +283,22 @@ namespace LibDriverCoreClient
         }
         public String GetConfigPanel(Int32 DriverID)
         {
-            GetConfigPanel pack = new GetConfigPanel ((UInt16)DriverID);
-            GXPacket rep = SendSyncMessage(pack);
+            GetConfigPanel request = new GetConfigPanel ((UInt16)DriverID);
+            GXPacket response = SendSyncMessage(request);
             // A null payload gives null rather than an empty string.
-            if (rep.Data != null)
+            if (response.Data != null)
             {
-                return Encoding.UTF8.GetString(rep.Data);
+                return Encoding.UTF8.GetString(response.Data);
             }
             else return null ;
         }
 
         public InstalledDriverList ListInstalledDrivers()
         {
-            ListInstalledDrivers ListInstalledDevicesRequest = new ListInstalledDrivers();
-            GXPacket response = SendSyncMessage(ListInstalledDevicesRequest);
+            ListInstalledDrivers listInstalledDriversRequest = new ListInstalledDrivers();
+            GXPacket response = SendSyncMessage(listInstalledDriversRequest);
 
-            InstalledDriverList rep = new InstalledDriverList(response);
-            return rep;
+            return new InstalledDriverList(response);
         }
 
         
