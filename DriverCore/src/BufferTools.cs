@@ -5,31 +5,31 @@ namespace DriverCore
         public static byte[] FlipYMonochrome(byte[] input, int Width, int Height)
         {
             int outputOffset = 0;
-            byte[] b2 = new byte[input.Length];
+            byte[] output = new byte[input.Length];
             for (int y = 0; y < Height; y++)
             {
                 int rowOffsetIn = (Height - y-1) * Width;
                 for (int x = 0; x < Width; x++)
                 {
-                    b2[outputOffset++] = input[rowOffsetIn + x];
+                    output[outputOffset++] = input[rowOffsetIn + x];
                 }
             }
-            return b2;
+            return output;
         }
 
         public static byte[] Rotate180Monochrome(byte[] input, int Width, int Height)
         {
             int outputOffset = 0;
-            byte[] b2 = new byte[input.Length];
+            byte[] output = new byte[input.Length];
             for (int y = 0; y < Height; y++)
             {
                 int rowOffsetIn = (Height - y-1) * Width;
                 for (int x = 0; x < Width; x++)
                 {
-                    b2[outputOffset++] = input[rowOffsetIn + (Width - x-1)];
+                    output[outputOffset++] = input[rowOffsetIn + (Width - x-1)];
                 }
             }
-            return b2;
+            return output;
         }
 
         public static byte[] InvertMonochome(byte[] input, int Width, int Height)

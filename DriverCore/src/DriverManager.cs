@@ -205,7 +205,7 @@ namespace DriverCore
         {
         }
 
-        public static void StopDriveR(int instanceID)
+        public static void StopDriver(int instanceID)
         {
         }
 

@@ -78,7 +78,7 @@ namespace DriverCore
         // The session whose frame, backlight and contrast the panel shows; _CurrentSession can be
         // changed before the worker shows it (SetActiveSession, AddSession, RemoveSession).
         Session _Shown;
-        Thread t;
+        Thread _Thread;
 
         public virtual void DoLogo ()
         {
@@ -122,7 +122,6 @@ namespace DriverCore
 
         protected virtual byte[] DoClear ()
         {
-            Random r = new Random();
             if (_DisplayBPP == DriverCore.DisplayBPP.Monochrome)
             {
                 Bitmap image = new Bitmap(_Width, _Height);
@@ -334,21 +333,21 @@ namespace DriverCore
                         log.Fatal ("Unhappy ManagerThread",ex);
                     }
                 }
-                WaitHandle[] MRE;
+                WaitHandle[] handles;
                 // Copies the array reference under lock since ScanWaitHandles swaps it from other
                 // threads.
                 lock (this)
                 {
-                    MRE = _WaitHandles;
+                    handles = _WaitHandles;
                 }
                 // With a timeout WaitAny returns WaitTimeout, which is larger than the array
                 // length, so only a signalled index is reset.
-                int WaitResult = WaitHandle.WaitAny(MRE, 250, true);
-                if (WaitResult < MRE.Length)
+                int WaitResult = WaitHandle.WaitAny(handles, 250, true);
+                if (WaitResult < handles.Length)
                 {
                     // Every handle is a ManualResetEvent, so it stays set until reset here;
                     // without this the loop would spin.
-                    ManualResetEvent m = (ManualResetEvent)MRE[WaitResult];
+                    ManualResetEvent m = (ManualResetEvent)handles[WaitResult];
                     m.Reset();
                 }
             }
@@ -363,9 +362,9 @@ namespace DriverCore
             ScanWaitHandles();
             // A display taken out and added again (a driver set up anew) runs again.
             _Running = true;
-            t = new Thread(ManagerThreadFunc);
-            t.Name = "Managed Display Thread For Display : " + _ID.ToString();
-            t.Start();
+            _Thread = new Thread(ManagerThreadFunc);
+            _Thread.Name = "Managed Display Thread For Display : " + _ID.ToString();
+            _Thread.Start();
         }        
 
         public bool SetActiveSession (int SessionId)
@@ -454,12 +453,12 @@ namespace DriverCore
             _Running = false;
             _WakeUpPulse.Set();
             log.InfoFormat("ending managed display thread");
-            if (t != null)
+            if (_Thread != null)
             {
-                if (!t.Join(500))
+                if (!_Thread.Join(500))
                 {
                     log.InfoFormat("Didn't want to quit, shooting it down");
-                    t.Abort();
+                    _Thread.Abort();
                 }
             }
             log.InfoFormat("Managed Display disposed");

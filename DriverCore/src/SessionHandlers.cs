@@ -124,7 +124,7 @@ namespace DriverCore
                 FireNotEnoughData(input, handler);
                 return;
             }
-            int DisplayID = (int)input.Data[0] << 8 | (int)input.Data[1];
+            int DisplayID = input.Data[0] << 8 | input.Data[1];
             for (int index = 0; index < HardwareManager.Displays.Count; index++)
             {
                 if (HardwareManager.Displays[index].ID == DisplayID)
@@ -165,7 +165,7 @@ namespace DriverCore
                 FireNotEnoughData(input, handler);
                 return;
             }
-            ushort psid = (ushort)((int)input.Data[0] << 8 | (int)input.Data[1]);
+            ushort psid = (ushort)(input.Data[0] << 8 | input.Data[1]);
             log.Info("Destroying session " + psid);
             // Under the lock that adds and removes sessions, as another client may end it too.
             lock (_SessionList)
@@ -187,7 +187,7 @@ namespace DriverCore
                 FireNotEnoughData(input, handler);
                 return;
             }
-            ushort psid = (ushort)((int)input.Data[0] << 8 | (int)input.Data[1]);
+            ushort psid = (ushort)(input.Data[0] << 8 | input.Data[1]);
             if (_SessionList.ContainsKey(psid))
             {
                 Session ss = _SessionList[psid];
@@ -213,7 +213,7 @@ namespace DriverCore
                 FireNotEnoughData(input, handler);
                 return;
             }
-            ushort psid = (ushort)((int)input.Data[0] << 8 | (int)input.Data[1]);
+            ushort psid = (ushort)(input.Data[0] << 8 | input.Data[1]);
             if (_SessionList.ContainsKey(psid))
             {
                 Session ss = _SessionList[psid];
@@ -249,7 +249,7 @@ namespace DriverCore
                 return;
             }
             List<SessionListSessionData> sessionList = new List<SessionListSessionData>();
-            int displayID = (int)input.Data[0] << 8 | (int)input.Data[1];
+            int displayID = input.Data[0] << 8 | input.Data[1];
             int packetSize = 2;
             // Under the lock, as above: the list would otherwise go unanswered.
             lock (_SessionList)
@@ -308,8 +308,8 @@ namespace DriverCore
                 FireNotEnoughData(input, handler);
                 return;
             }
-            int DisplayID = (int)input.Data[0] << 8 | (int)input.Data[1];
-            int SessionNameLen = (int)input.Data[2] << 8 | (int)input.Data[3];
+            int DisplayID = input.Data[0] << 8 | input.Data[1];
+            int SessionNameLen = input.Data[2] << 8 | input.Data[3];
             if (SessionNameLen > input.Data.Length - 4)
             {
                 FireNotEnoughData(input, handler);
@@ -366,7 +366,7 @@ namespace DriverCore
         {
             try
             {
-                ushort psid = (ushort)((int)input.Data[0] << 8 | (int)input.Data[1]);
+                ushort psid = (ushort)(input.Data[0] << 8 | input.Data[1]);
                 if (_SessionList.ContainsKey(psid))
                 {
                     Session ss = _SessionList[psid];
@@ -400,7 +400,7 @@ namespace DriverCore
         {
             try
             {
-                ushort psid = (ushort)((int)input.Data[0] << 8 | (int)input.Data[1]);
+                ushort psid = (ushort)(input.Data[0] << 8 | input.Data[1]);
                 if (_SessionList.ContainsKey(psid))
                 {
                     Session ss = _SessionList[psid];
@@ -442,7 +442,7 @@ namespace DriverCore
         {
             try
             {
-                ushort psid = (ushort)((int)input.Data[0] << 8 | (int)input.Data[1]);
+                ushort psid = (ushort)(input.Data[0] << 8 | input.Data[1]);
                 if (_SessionList.ContainsKey(psid))
                 {
                     Session ss = _SessionList[psid];
@@ -469,7 +469,7 @@ namespace DriverCore
             {
                 if (input.Data != null)
                 {
-                    ushort psid = (ushort)((int)input.Data[0] << 8 | (int)input.Data[1]);
+                    ushort psid = (ushort)(input.Data[0] << 8 | input.Data[1]);
                     if (_SessionList.ContainsKey(psid))
                     {
                         Session ss = _SessionList[psid];

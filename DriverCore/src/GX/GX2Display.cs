@@ -56,8 +56,8 @@ namespace DriverCore.GX
             _log.Debug("Sending sync packet..");
 
             Random r = new Random();
-            SyncPacket rev = new SyncPacket();
-            rev.evt = new ManualResetEvent(false);
+            SyncPacket pending = new SyncPacket();
+            pending.evt = new ManualResetEvent(false);
 
             // Callers on several threads and the reader share the list, under its lock.
             lock (_PacketList)
@@ -70,7 +70,7 @@ namespace DriverCore.GX
 
             // The slot must be registered before writing, otherwise a fast reply could arrive
             // before the reader can find it.
-            _PacketList[packet.TransactionID] = rev;
+            _PacketList[packet.TransactionID] = pending;
             }
 
 
@@ -78,12 +78,12 @@ namespace DriverCore.GX
             _prot.WritePacket(packet);
 
             _log.DebugFormat("Waiting for return of transaction {0}", packet.TransactionID); 
-            rev.evt.WaitOne();
+            pending.evt.WaitOne();
 
-            GXPacket ret = rev.result;
+            GXPacket ret = pending.result;
 
             lock (_PacketList) _PacketList.Remove(packet.TransactionID);
-            rev.evt.Close();
+            pending.evt.Close();
             _log.Debug("Sending sync packet  -Done");
             return ret;
         }
@@ -179,7 +179,7 @@ namespace DriverCore.GX
         {
             byte[] b = new byte[4];
             for (int i = 0; i < b.Length; i++)
-                b[i] = (byte)0xC0;
+                b[i] = 0xC0;
 
             _PipeOut.Write(b);
             _PipeOut.Flush();
