@@ -104,7 +104,7 @@ public class CpuLoad : BaseApplet
 			
 			Avg += LastMeasureMents[idx];
 			// Scales a 0-100 percent value to the graph height above the _YOffset text strip.
-			double dtc = (double)(_dev.Height - _YOffset) / 100.0;
+			double dtc = (_dev.Height - _YOffset) / 100.0;
 			dtc = dtc * LastMeasureMents[idx];
 			int ty = (_dev.Height - _YOffset) - (int)dtc;
 			if (i == 0)

@@ -78,7 +78,7 @@ namespace LcdInfo
 			if (LastSecond != System.DateTime.Now.Second)
 			{
 				LastSecond = System.DateTime.Now.Second;
-				if ((int)sess.Device.BacklightType == (int)eBacklightType.RGB)
+				if (sess.Device.BacklightType == eBacklightType.RGB)
 				{
 					TimeSpan ts = System.DateTime.Now.Subtract(StartFade);
 					// After 30 seconds the fade moves to the next colour and restarts from ts = 0;
@@ -96,9 +96,9 @@ namespace LcdInfo
 					double mix1 = 1.0 - ((1.0 / 30.0) * ts.TotalSeconds);
 					double mix2 = 1.0 - mix1;
 
-					int n_r = (int)(((double)ColorList[CurIDX].R * mix1)+((double)ColorList[NextIDX].R * mix2));
-					int n_g = (int)(((double)ColorList[CurIDX].G * mix1)+((double)ColorList[NextIDX].G * mix2));
-					int n_b = (int)(((double)ColorList[CurIDX].B * mix1)+((double)ColorList[NextIDX].B * mix2));
+					int n_r = (int)((ColorList[CurIDX].R * mix1)+(ColorList[NextIDX].R * mix2));
+					int n_g = (int)((ColorList[CurIDX].G * mix1)+(ColorList[NextIDX].G * mix2));
+					int n_b = (int)((ColorList[CurIDX].B * mix1)+(ColorList[NextIDX].B * mix2));
 
 					sess.SetRGBBacklight((byte)n_r, (byte)n_g, (byte)n_b);
 				}

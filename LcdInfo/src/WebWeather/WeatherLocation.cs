@@ -28,8 +28,8 @@ namespace WebWeather
         public WeatherLocation(XmlNode node)
         {
             // Throws if the node has no "id" attribute.
-            _LocationID = node.Attributes["id"].Value.ToString();
-            _Description = node.InnerText.ToString();
+            _LocationID = node.Attributes["id"].Value;
+            _Description = node.InnerText;
         }
 
         public WeatherLocation(String locationID, String description)

@@ -156,29 +156,25 @@ namespace WebWeather
 
 
       int DeltaMinutesLoc;
-      int Delta_min_ForeCast;
-      int Delta_min_CC;
-      DateTime n = DateTime.Now;
-      TimeSpan span_n = n.Subtract(_LastUpdateLoc);
+      int DeltaMinutesForeCast;
+      int DeltaMinutesCC;
       // The cast truncates: 14 min 59 s gives 14, which is not yet due. If the clock moves back,
       // the delta is negative and stays below the threshold until time catches up.
-      DeltaMinutesLoc = (int)(span_n.TotalMinutes);
+      DeltaMinutesLoc = (int)(DateTime.Now.Subtract(_LastUpdateLoc).TotalMinutes);
 
-      DateTime nf = DateTime.Now;
-      TimeSpan span_nf = nf.Subtract(_LastUpdateForeCast);
-      Delta_min_ForeCast = (int)(span_nf.TotalMinutes);
+      DeltaMinutesForeCast = (int)(DateTime.Now.Subtract(_LastUpdateForeCast).TotalMinutes);
 
-      Delta_min_CC = (int)(DateTime.Now.Subtract(_LastUpdateCC).TotalMinutes);
+      DeltaMinutesCC = (int)(DateTime.Now.Subtract(_LastUpdateCC).TotalMinutes);
 
 
       log.Info("Minutes since Last LOC : " + DeltaMinutesLoc);
-      log.Info("Minutes since Last Forecast : " + Delta_min_ForeCast);
-      log.Info("Minutes since Last CC : " + Delta_min_CC);
+      log.Info("Minutes since Last Forecast : " + DeltaMinutesForeCast);
+      log.Info("Minutes since Last CC : " + DeltaMinutesCC);
 
       // Thresholds are inclusive: at exactly 15, 30 or 120 minutes the section is due.
       mustLoc = DeltaMinutesLoc >= 15; //update every 15 min
-      mustCC = Delta_min_CC >= 30; //update every 30 min
-      mustForeCast = Delta_min_ForeCast >= 120; //update every 2 hour (120 min)
+      mustCC = DeltaMinutesCC >= 30; //update every 30 min
+      mustForeCast = DeltaMinutesForeCast >= 120; //update every 2 hour (120 min)
 
       log.Info("mustloc : " + mustLoc);
       log.Info("mustcc : " + mustCC);
@@ -269,7 +265,7 @@ namespace WebWeather
       if (node_last_loc != null)
       {
         // Throws FormatException if the text does not match the nl-NL date and time format.
-        _LastUpdateLoc = DateTime.Parse(node_last_loc.InnerText.ToString(), provider);
+        _LastUpdateLoc = DateTime.Parse(node_last_loc.InnerText, provider);
       }
       else
       {
@@ -281,7 +277,7 @@ namespace WebWeather
       XmlNode node_last_cc = doc.SelectSingleNode("weather/LastUpdate/CC");
       if (node_last_cc != null)
       {
-        _LastUpdateCC = DateTime.Parse(node_last_cc.InnerText.ToString(), provider);
+        _LastUpdateCC = DateTime.Parse(node_last_cc.InnerText, provider);
       }
       else
       {
@@ -291,7 +287,7 @@ namespace WebWeather
       XmlNode node_last_foreCast = doc.SelectSingleNode("weather/LastUpdate/ForeCast");
       if (node_last_foreCast != null)
       {
-        _LastUpdateForeCast = DateTime.Parse(node_last_foreCast.InnerText.ToString(), provider);
+        _LastUpdateForeCast = DateTime.Parse(node_last_foreCast.InnerText, provider);
       }
       else
       {
