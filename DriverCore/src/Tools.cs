@@ -20,14 +20,12 @@ namespace DriverCore
 
         public static int ArrayToInt16(byte[] array, int offset)
         {
-            int val = (int)array[offset] << 8 | (int)array[offset + 1];
-            return val;
+            return array[offset] << 8 | array[offset + 1];
         }
 
         public static int ArrayToInt32(byte[] array, int offset)
         {
-            int val = (int)array[offset] << 24 | (int)array[offset + 1] << 16 | (int)array[offset + 2] << 8 | (int)array[offset + 3];
-            return val;
+            return array[offset] << 24 | array[offset + 1] << 16 | array[offset + 2] << 8 | array[offset + 3];
         }
 
         public static string ArrayToString(byte[] array, int offset, int length)
