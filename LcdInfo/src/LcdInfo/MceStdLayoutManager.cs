@@ -103,21 +103,21 @@ namespace LcdInfo
 			base.Initialize();
 			// The display must point to this manager before regions and handlers are set up, since
 			// the handlers replace Layout on that display.
-			_Display.LayoutManager = (LayoutManager)this;
+			_Display.LayoutManager = this;
 			this.RegisterRegions();
 			// Writes every registered region key to MceRegions.txt in the working directory on
 			// each start, overwriting any earlier file.
 			System.IO.StreamWriter sw = System.IO.File.CreateText("MceRegions.txt");
-			System.Collections.IDictionaryEnumerator idi = regionMap.GetEnumerator();
-			while (idi.MoveNext())
+			System.Collections.IDictionaryEnumerator entries = regionMap.GetEnumerator();
+			while (entries.MoveNext())
 			{
-				sw.WriteLine(idi.Key);
+				sw.WriteLine(entries.Key);
 			}
 			sw.Close();
 			// Handlers are attached before the first layout is assigned, so a media event may
 			// arrive and set a layout before the "windows" one below replaces it.
 			this.CreateEventHandlers();
-			((MceDisplay)_Display).Theme = new LcdInfo.StdTheme();
+			((MceDisplay)_Display).Theme = new StdTheme();
 			Layout = new Layout(LayoutIDs.Windows, _Display);
 		}
 

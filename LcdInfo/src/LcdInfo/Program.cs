@@ -7,7 +7,6 @@ using LibDriverCoreClient;
 using LibDriverCoreClient.Messages.Responses;
 using Microsoft.MediaCenter.Samples.MediaState;
 using log4net;
-using log = log4net.ILog;
 
 namespace LcdInfo
 {
@@ -21,7 +20,7 @@ namespace LcdInfo
         
         private static Thread _CoreThread;
 
-        private static readonly log _log = LogManager.GetLogger(typeof(Program));
+        private static readonly ILog _log = LogManager.GetLogger(typeof(Program));
 
         private static DateTime LastScan = DateTime.MinValue;
 
@@ -71,27 +70,27 @@ namespace LcdInfo
         /// </summary>
         private static void CoreThread()
         {
-            DCClient dCClient = new DCClient();
-            dCClient.TimeOut = 5000; //5 sec
+            DCClient client = new DCClient();
+            client.TimeOut = 5000; //5 sec
             MediaState = new MediaState();
             MediaState.Connect();
             while (_Running)
             {
                 Application.DoEvents();
-                if (!dCClient.IsConnected)
+                if (!client.IsConnected)
                 {
                     // On a lost connection all applets stop and the previous list is dropped, so
                     // every display counts as new after reconnecting.
                     if (_Connected)
                     {
-                        dCClient.CancelAllPendingRequests();
+                        client.CancelAllPendingRequests();
                         TearDownAllApplets();
                         _PrevDevicesList = null;
                         _Connected = false;
                     }
 
                     // Retries once per second until the driver accepts the connection.
-                    if (!dCClient.Connect())
+                    if (!client.Connect())
                     {
                         _log.Info("Unable to connect Sleeping 1 sec...");
                         Thread.Sleep(1000);
@@ -111,7 +110,7 @@ namespace LcdInfo
                         if (DateTime.Now.Subtract(LastScan).TotalSeconds > 3.0)
                         {
                             _log.Info("Connected, Scanning for new displays");
-                            ScanForDisplays(dCClient);
+                            ScanForDisplays(client);
                             LastScan = DateTime.Now;
                         }
                     }
@@ -123,7 +122,7 @@ namespace LcdInfo
                     Thread.Sleep(50);
                 }
             }
-            dCClient.Disconnect();
+            client.Disconnect();
         }
 
         /// <summary>
@@ -135,35 +134,35 @@ namespace LcdInfo
             _log.Info("Scan for displays...");
             try
             {
-                DCCClientDeviceList cCClientDeviceList = dcc.Devices;
-                _log.InfoFormat("Found {0} devices", cCClientDeviceList.Count());
+                DCCClientDeviceList devices = dcc.Devices;
+                _log.InfoFormat("Found {0} devices", devices.Count());
 
                 try
                 {
-                    foreach (DCCClientDevice dCCClientDevice in cCClientDeviceList)
+                    foreach (DCCClientDevice device in devices)
                     {
                         // With no previous list every device is treated as new.
                         if (_PrevDevicesList != null)
                         {
-                            if (!_PrevDevicesList.Contains(dCCClientDevice))
+                            if (!_PrevDevicesList.Contains(device))
                             {
-                                OnNewDisplay(dCCClientDevice);
+                                OnNewDisplay(device);
                             }
                         }
                         else
                         {
                             _log.Info("Prevlist is null");
-                            OnNewDisplay(dCCClientDevice);
+                            OnNewDisplay(device);
                         }
                     }
 
                     if (_PrevDevicesList != null)
                     {
-                        foreach (DCCClientDevice dCCClientDevice in _PrevDevicesList)
+                        foreach (DCCClientDevice device in _PrevDevicesList)
                         {
-                            if (!cCClientDeviceList.Contains(dCCClientDevice))
+                            if (!devices.Contains(device))
                             {
-                                OnRemovedDisplay(dCCClientDevice);
+                                OnRemovedDisplay(device);
                             }
                         }
                     }
@@ -173,7 +172,7 @@ namespace LcdInfo
                     _log.Info("Storing devlist");
                     // Stored even if a start or stop throws, so a failing display is not retried
                     // on later scans.
-                    _PrevDevicesList = cCClientDeviceList;
+                    _PrevDevicesList = devices;
                 }
             }
             catch (Exception ex)
@@ -223,15 +222,15 @@ namespace LcdInfo
         {
             _log.Info("New Display : " + dev);
             lock (_RunningApplets)
-            foreach (string text in ConfigManager.Instance.RegisteredApplets.Keys)
+            foreach (string name in ConfigManager.Instance.RegisteredApplets.Keys)
             {
                 // Once StopInfo has begun, no applet starts.
-                if (_Running && AppletAllowedToRun(dev, text))
+                if (_Running && AppletAllowedToRun(dev, name))
                 {
-                    _log.Info("Starting applet : " + text);
+                    _log.Info("Starting applet : " + name);
                     object[] args = new object[1] { dev };
-                    BaseApplet baseApplet = (BaseApplet)Activator.CreateInstance(ConfigManager.Instance.RegisteredApplets[text].Type, args);
-                    _RunningApplets.Add(baseApplet);
+                    BaseApplet applet = (BaseApplet)Activator.CreateInstance(ConfigManager.Instance.RegisteredApplets[name].Type, args);
+                    _RunningApplets.Add(applet);
                 }
             }
         }
