@@ -45,8 +45,7 @@ namespace DriverCore
         static public int ArrayToInt16(byte[] array, int offset)
         {
             // The result is never negative; bytes FF FF decode to 65,535.
-            int value = array[offset] << 8 | array[offset + 1];
-            return value;
+            return array[offset] << 8 | array[offset + 1];
         }
 
         /// <summary>
@@ -57,11 +56,10 @@ namespace DriverCore
         static public int ArrayToInt32(byte[] array, int offset)
         {
             // A first byte of 0x80 or higher sets the sign bit, so FF FF FF FF decodes to -1.
-            int value = array[offset] << 24 |
-                        array[offset + 1] << 16 |
-                        array[offset + 2] << 8 |
-                        array[offset + 3];
-            return value;
+            return array[offset] << 24 |
+                   array[offset + 1] << 16 |
+                   array[offset + 2] << 8 |
+                   array[offset + 3];
         }
 
         /// <summary>
