@@ -47,17 +47,17 @@ namespace LibDriverCoreClient.Messages.Responses
                 string description;
                 DeviceType deviceType;
 
-                int CharacterWidth;
-                int CharacterHeight;
+                int width;
+                int height;
 
                 eBacklightType backlightType;
-                byte BacklightLevel;// max backlight
+                byte backlightSteps; // max backlight
 
                 eContrastType contrastType;
-                byte ContrastLevel;// max contrast
+                byte contrastSteps; // max contrast
 
-                int driverLongDescriptionLength;
-                string driverLongDescription;
+                int keyLength;
+                string displayKey;
 
                 DeviceListItem newEntry;
 
@@ -84,27 +84,27 @@ namespace LibDriverCoreClient.Messages.Responses
                     // 100, the device type byte is at 110.
                     deviceType = (DeviceType)message.Data[DeviceBaseOffset + 4 + descLength];
 
-                    CharacterWidth = message.Data[DeviceBaseOffset + 4 + descLength + 1] << 8 | message.Data[DeviceBaseOffset + 4 + descLength + 2];
-                    CharacterHeight = message.Data[DeviceBaseOffset + 4 + descLength + 3] << 8 | message.Data[DeviceBaseOffset + 4 + descLength + 4];
+                    width = message.Data[DeviceBaseOffset + 4 + descLength + 1] << 8 | message.Data[DeviceBaseOffset + 4 + descLength + 2];
+                    height = message.Data[DeviceBaseOffset + 4 + descLength + 3] << 8 | message.Data[DeviceBaseOffset + 4 + descLength + 4];
 
-                    byte flags = message.Data[DeviceBaseOffset + 4 + descLength + 5];
+                    byte bpp = message.Data[DeviceBaseOffset + 4 + descLength + 5];
 
                     // These offsets are written without the +4 used above: descLength + 10 equals
-                    // 4 + descLength + 6, the byte after flags.
-                    driverLongDescriptionLength = Tools.ArrayToInt16(message.Data, DeviceBaseOffset + descLength + 10);
-                    driverLongDescription = Tools.ArrayToString(message.Data, DeviceBaseOffset + descLength + 12, driverLongDescriptionLength);
+                    // 4 + descLength + 6, the byte after bpp.
+                    keyLength = Tools.ArrayToInt16(message.Data, DeviceBaseOffset + descLength + 10);
+                    displayKey = Tools.ArrayToString(message.Data, DeviceBaseOffset + descLength + 12, keyLength);
 
-                    // Backlight and contrast each take a type byte followed by a level byte,
-                    // placed after the driver description.
-                    backlightType = (eBacklightType)message.Data[DeviceBaseOffset + descLength + 12 + driverLongDescriptionLength];
-                    BacklightLevel = message.Data[DeviceBaseOffset + descLength + 13 + driverLongDescriptionLength];
+                    // Backlight and contrast each take a type byte followed by a steps byte,
+                    // placed after the display key.
+                    backlightType = (eBacklightType)message.Data[DeviceBaseOffset + descLength + 12 + keyLength];
+                    backlightSteps = message.Data[DeviceBaseOffset + descLength + 13 + keyLength];
 
-                    contrastType = (eContrastType)message.Data[DeviceBaseOffset + descLength + 14 + driverLongDescriptionLength];
-                    ContrastLevel = message.Data[DeviceBaseOffset + descLength + 15 + driverLongDescriptionLength];
+                    contrastType = (eContrastType)message.Data[DeviceBaseOffset + descLength + 14 + keyLength];
+                    contrastSteps = message.Data[DeviceBaseOffset + descLength + 15 + keyLength];
 
 
 
-                    newEntry = new DeviceListItem(DeviceID, description, CharacterWidth, CharacterHeight, deviceType, flags, backlightType, BacklightLevel, contrastType, ContrastLevel,driverLongDescription);
+                    newEntry = new DeviceListItem(DeviceID, description, width, height, deviceType, bpp, backlightType, backlightSteps, contrastType, contrastSteps,displayKey);
 
                     _list.Add(newEntry);
                 }
